@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace Mivitec
+{
+    [System.Serializable]
+    public class CardFilterData
+    {
+        public List<FilterFlags> flags;
+    }
+}

@@ -1,0 +1,9 @@
+namespace Mivitec
+{
+    /// <summary>
+    /// Registry of quest item assets.
+    /// </summary>
+    public class MasterItemData : DataAssetList<MasterItemData, QuestItem>
+    {
+    }
+}
