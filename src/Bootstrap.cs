@@ -105,7 +105,7 @@ namespace Mivitec
                 // current assets held in the 0 fields.
                 if (save.version == 0)
                 {
-                    if (save.flowState == SaveState.Tutorial)
+                    if (save.flowState == FlowState.Tutorial0)
                         save = SaveManager.Create(playerData.tutorialCards);
                     else if (inkJson0 == null)
                     {
@@ -155,7 +155,7 @@ namespace Mivitec
             {
                 // Analytics run_start is queued only for runs starting in the tutorial.
                 SaveManager.Instance.StartRun();
-                if (SaveManager.Instance.flowState == SaveState.Tutorial)
+                if (SaveManager.Instance.flowState == FlowState.Tutorial0)
                     Analytics.StartRun();
                 SaveManager.Instance.Save();
             }

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Definitions;
-using Systemic.Vesprit.Expressions;
 
 namespace Mivitec
 {

@@ -109,13 +109,13 @@ namespace Mivitec
             outputRadialGroup.SetSymbols(card.Output);
             outputAlphaGroup.SetFromChildren();
 
-            // Runs even for Undefined, so the effect data list needs an entry at that index too.
+            // Runs even for None, so the effect data list needs an entry at that index too.
             var effectData = data.GetEffectData(card.effect);
             
             effect.sprite = effectData.sprite;
             effect.color = effectData.color;
 
-            if (card.effect != EffectType.Undefined)
+            if (card.effect != EffectType.None)
             {
                 effectOutline.color = effect.color;
                 effectOutline.gameObject.SetActive(true);
@@ -427,7 +427,7 @@ namespace Mivitec
             DoSymbols(Card.Input, symbolData);
             DoSymbols((Card.Output ^ Card.Input) & Card.Output, symbolData);
 
-            if (this.Card.effect != EffectType.Undefined)
+            if (this.Card.effect != EffectType.None)
             {
                 var d = this.data.GetEffectData(Card.effect);
 

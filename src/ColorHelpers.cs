@@ -49,7 +49,7 @@ namespace Mivitec {
         /// Dark text is picked above the threshold. At the default 0.1, pure blue scores 0.071 and
         /// gets white text, while pure green scores 0.707 and gets black.
         /// </summary>
-        public static Color GetBWForegroundFromBGLuminance(Color backgroundColor, float threshold = 0.1f) {
+        public static Color GetBWForegroundFromBGLuminance(this Color backgroundColor, float threshold = 0.1f) {
             return backgroundColor.Luminance() > threshold ? Color.black : Color.white;
         }
     }

@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using UniRx.Async;
 
 namespace Mivitec {
-    public interface ICommandQueue {
-        void Enqueue(Command command);
-    }
-
     /// <summary>
     /// Runs queued commands one at a time and keeps a pool of used command objects for each
     /// concrete type.

@@ -6,23 +6,6 @@ using UniRx.Async;
 using System.Linq;
 using L = Lib;
 namespace Mivitec {
-	public interface IFlow {
-		UniTask EndCycle( CancellationToken ct );
-		UniTask EndCycleIllustration( CancellationToken ct );
-		UniTask GotoStore( CancellationToken ct );
-		void BeginEnding(int cycle);
-		UniTask EndGame();
-		UniTask GotoLocation( LocationData locationData, bool firstTime );
-		UniTask<EventData> ChooseEvent( CancellationToken ct, List<EventData> choices, bool endingCycle );
-		UniTask<GameState> DoEvent( CancellationToken ct, EventData eventData, bool surprise);
-		UniTask<L.Path> ChooseLocation( CancellationToken ct, List<L.Path> paths, List<LocationData> locations, List<RoadData> roads );
-		UniTask InitDrive();
-		UniTask ContinueDrive( CancellationToken ct, SpecialEventChoice specialEventChoice );
-		UniTask ForceGoHome();
-		UniTask DoSpecialEvent( CancellationToken ct, SpecialEventData specialEventData );
-		UniTask DoSecretEnding( CancellationToken ct, EventData eventData );
-	}
-
 	/// <summary>
 	/// A resumable state machine: every state is saved before it runs, so reloading the game
 	/// re-enters FlowX at the saved state.

@@ -346,7 +346,7 @@ public partial class GameController : MonoBehaviour, ICommander {
 		handsAnimation.PlayAsSequence();
 
 		var flowState = SaveManager.Instance.flowState;
-		if(flowState > FlowState.Tutorial2 && flowState < FlowState.AA) {
+		if(flowState > FlowState.Tutorial2 && flowState < FlowState.End) {
 			SaveManager.Instance.SeeNPC(eventData.npc.id);
 		}
 

@@ -127,7 +127,7 @@ public partial class GameController {
 			var type = Card.GetTutorialType(o.card.effect);
 			
 			if(SaveManager.Instance.SetTutorialFlag(type)) {
-				await TutorialVideo.Instance.Play(type, delayToOpen: 1000, delayToPlay: 500);
+				await TutorialVideo.Instance.Play(type, preDelay: 1000, postDelay: 500);
 			}
 		}
 
@@ -228,7 +228,7 @@ public partial class GameController {
 		if(SaveManager.Instance.SetTutorialFlag(TutorialType.Shield)) {
 			await s.Async();
 			CleanUpHighlight();
-			await TutorialVideo.Instance.Play(TutorialType.Shield, delayToOpen: 500, delayToPlay: 500);
+			await TutorialVideo.Instance.Play(TutorialType.Shield, preDelay: 500, postDelay: 500);
 		}
 		else {
 			s.OnKill(CleanUpHighlight);
@@ -424,7 +424,7 @@ public partial class GameController {
 		await boxTimeline.AnimateCheck().Async();
 
 		if(SaveManager.Instance.SetTutorialFlag(TutorialType.BoxTimeline)) {
-			await TutorialVideo.Instance.Play(TutorialType.BoxTimeline, delayToOpen: 1000, delayToPlay: 500);
+			await TutorialVideo.Instance.Play(TutorialType.BoxTimeline, preDelay: 1000, postDelay: 500);
 		}
 
 		story.SetStitch($"sequence_{currentSequenceIndex}_end");

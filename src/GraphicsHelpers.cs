@@ -39,7 +39,7 @@ namespace Mivitec
             return Rect.MinMaxRect(rect.xMin / width, rect.yMin / height, rect.xMax / width, rect.yMax / height);
         }
 
-        public static void SetBounds(Material mat, Sprite sprite)
+        public static void SetBounds(this Material mat, Sprite sprite)
         {
             var width = sprite.texture.width;
             var height = sprite.texture.height;

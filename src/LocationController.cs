@@ -1,5 +1,4 @@
 using AK.Wwise;
-using cfg.gameplaydata;
 using DG.Tweening;
 using System;
 using System.Collections.Generic;
@@ -99,7 +98,7 @@ namespace Mivitec
 			}
 
 			// Audio is set before the load transition so it changes underneath it.
-			await SceneMan.LoadIn("Game", secretEnd ? OverlayTransitionType.Tornado : OverlayTransitionType.Curtain);
+			await SceneMan.LoadIn("Game", OverlayTransitionType.Wave);
 
 			var showText = state == FlowState.Tutorial2 || state == FlowState.End;
 
@@ -128,7 +127,7 @@ namespace Mivitec
 
 			MenuButton.Instance.button.interactable = true;
 			await SceneMan.RevealScene(secretEnd
-				? OverlayTransitionType.Curtain
+				? OverlayTransitionType.Wave
 				: OverlayTransitionType.Fade);
 		}
 

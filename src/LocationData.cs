@@ -1,5 +1,3 @@
-using AddressableExtensions;
-using cfg.gameplaydata;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 

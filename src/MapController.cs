@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using Lib;
+using static Lib;
 using DG.Tweening;
 using Ink.Runtime;
 using UniRx.Async;

@@ -173,9 +173,9 @@ namespace Mivitec
             });
 
             // Only settings are shown on the title screen or outside the flow states between
-            // TitleCard and InConvo. In that case no tab content is built, and Hide skips tearing
+            // Tutorial2 and End. In that case no tab content is built, and Hide skips tearing
             // it down.
-            var flag = Bootstrap.Instance.inTitle || !(save.flowState > FlowState.TitleCard && save.flowState < FlowState.InConvo);
+            var flag = Bootstrap.Instance.inTitle || !(save.flowState > FlowState.Tutorial2 && save.flowState < FlowState.End);
             if (flag)
             {
                 settingsMode = true;
@@ -199,7 +199,7 @@ namespace Mivitec
                 tab.gameObject.SetActive(true);
 
             playedEvents.Clear();
-            var _ = ScriptableSingleton<MasterEventData>.Instance;
+            _ = ScriptableSingleton<MasterEventData>.Instance;
             var npcData = ScriptableSingleton<MasterNPCData>.Instance;
 
             var keys = save.HiddenNPCs;

@@ -330,7 +330,7 @@ namespace Mivitec
 
                 if (specialEventData.success == SpecialEffectType.RemoveFatigue)
                 {
-                    Timeline.Instance.RefreshFatigueCount(animated: false);
+                    Timeline.Instance.RefreshFatigueCount(instant: true);
 
                     fatigues.Clear();
                     grid.GetFatigues(fatigues);
@@ -803,7 +803,7 @@ namespace Mivitec
             // Works on the dissolver made by the last CreateDissolve call, so CreateDissolve and
             // InitDissolve must run on this view first.
             return currentDissolver
-                .Dissolve()
+                .Dissolve(1f)
                 .OnStart(() => Sound.Play_card_fatigue_remove(view.gameObject))
                 .OnComplete(() => view.gameObject.SetActive(false));
         }

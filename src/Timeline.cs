@@ -517,7 +517,7 @@ namespace Mivitec {
         /// <summary>
         /// If fatigue count changed, update it with an animation
         /// </summary>
-        public void RefreshFatigueCount(bool instant) {
+        public void RefreshFatigueCount(bool instant = false) {
             int fatigueCount = SaveManager.Instance.GetFatigueCount();
             // Only a change plays the animation. An unchanged count leaves the text alone.
             if (fatigueCount != cachedFatigueCount) {

@@ -94,7 +94,7 @@ public class TitleController : MonoBehaviour {
 
         // With no story under way, the continue entry becomes "BEGIN STORY", the start-over row is
         // removed and the lower rows move up into its place.
-        if (SaveManager.Instance.flowState == FlowState.StartStory) {
+        if (SaveManager.Instance.flowState == FlowState.Tutorial0) {
             texts[0].text = "BEGIN STORY";
             highlights[0].spriteRenderer.size = new Vector2(3.89f, highlights[0].spriteRenderer.size.y);
             // The shift is the offset between the start-over row and the parent of texts[2], so

@@ -42,7 +42,7 @@ namespace Mivitec {
         /// Unlike %, the result takes the sign of a positive b. Example: Mod(-1, 5) = 4. A b of 0
         /// throws.
         /// </summary>
-        public static int Mod(int a, int b)
+        public static int Mod(this int a, int b)
         {
             int num = a % b;
             if (num < 0) {
@@ -55,7 +55,7 @@ namespace Mivitec {
         /// Chance of at least one success in rolls tries. Example: rate 0.5 with 2 rolls gives 1 -
         /// 0.25 = 0.75. Zero rolls gives 0.
         /// </summary>
-        public static float GetProbability(float rate, int rolls)
+        public static float GetProbability(this float rate, int rolls)
         {
             return 1.0f - Mathf.Pow(1.0f - rate, rolls);
         }
