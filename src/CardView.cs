@@ -294,7 +294,7 @@ namespace Mivitec
         /// <summary>
         /// Unlike the add and subtract calls this also overwrites alpha.
         /// </summary>
-        public void SetLightColor(Color color, ConnectorType symbols)
+        public void SetLightColor(Color color, ConnectorType symbols = ConnectorType.Circle | ConnectorType.Triangle | ConnectorType.Square | ConnectorType.Diamond | ConnectorType.Spiral | ConnectorType.Dog)
         {
             foreach (var symbol in inputRadialGroup.spriteRenderers.Concat(outputRadialGroup.spriteRenderers))
             {

@@ -85,7 +85,7 @@ namespace Mivitec
             locationDescriptionText.alpha = 0;
             locationDescriptionText.text = SaveManager.Instance.Story.GetDescription(locationData.Id);
             descriptionBacking.sprite = locationData.descriptionBacking;
-            locationTitleText.color = ColorHelpers.SetAlpha(locationData.nameColor, 0);
+            locationTitleText.color = ColorHelpers.SetAlpha(locationData.nameColor, 0f);
             locationTitleText.text = locationData.locationName;
             locationIcon.sprite = locationData.icon;
             infoBacking.sprite = locationData.infoBacking;

@@ -3,11 +3,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using Ink.Runtime;
 using Path = Lib.Path;
-using C = Utilities;
+using C = Mivitec.Utilities;
 using I = Ink.Runtime.InkList;
 using UniRx;
 using UniRx.Async;
-using ST = Utilities.StoryText;
+using ST = Mivitec.StoryText;
 
 
 namespace Mivitec{

@@ -40,7 +40,7 @@ namespace Mivitec
             {
                 var col = this.material.color;
                 this.material.SetFloat("_AlphaTint", col.a);
-                this.material.color = ColorHelpers.SetAlpha(col, 1);
+                this.material.color = ColorHelpers.SetAlpha(col, 1f);
             }
             else if (type != OverlayTransitionType.Fade && currentType == OverlayTransitionType.Fade)
             {

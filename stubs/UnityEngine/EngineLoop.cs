@@ -25,18 +25,28 @@ namespace UnityEngine
             SynchronizationContext.SetSynchronizationContext(Context);
         }
 
-        /// <summary>Runs one frame: time advances, then each phase, with posted continuations in between.</summary>
+        /// <summary>Runs one frame: time advances, then each phase, with posted continuations in between:
+        /// Start and Update of scripts, Update hooks, coroutines, LateUpdate of scripts, LateUpdate hooks,
+        /// EndOfFrame hooks, then the objects destroyed during the frame.</summary>
         public static void RunFrame()
         {
             Time.Advance(FrameTime);
             Context.Drain();
             EarlyUpdate?.Invoke();
             Context.Drain();
+            MonoBehaviour.RunUpdate();
+            Context.Drain();
             Update?.Invoke();
+            Context.Drain();
+            MonoBehaviour.RunCoroutines();
+            Context.Drain();
+            MonoBehaviour.RunLateUpdate();
             Context.Drain();
             LateUpdate?.Invoke();
             Context.Drain();
             EndOfFrame?.Invoke();
+            Context.Drain();
+            Object.ProcessPendingDestroys();
             Context.Drain();
         }
 
