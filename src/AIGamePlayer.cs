@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -66,9 +67,12 @@ namespace Mivitec
             return best.RandomElement().Item1;
         }
 
-        public async UniTask<(int, int)> ChooseDeckBuildAsync(List<CardDef> choices, List<PlayerCardDef> deck)
+        /// <summary>
+        /// GameController runs deck building itself, so nothing calls this.
+        /// </summary>
+        public UniTask<(int, int)> ChooseDeckBuildAsync(List<CardDef> choices, List<PlayerCardDef> deck)
         {
-            return (0, 0);
+            throw new NotSupportedException();
         }
 
         private void Consider(Card card, int index, int score)

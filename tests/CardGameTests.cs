@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Mivitec;
 using UniRx.Async;
 using UnityEngine;
 using Xunit;

@@ -10,7 +10,7 @@ namespace UnityEngine
     public class Component : Object
     {
         [NonSerialized] internal GameObject m_GameObject;
-        [NonSerialized] internal List<(object, System.Reflection.FieldInfo, Object)> m_Placeholders;
+        [NonSerialized] internal List<(object, FieldInfo, Object)> m_Placeholders;
 
         public GameObject gameObject => m_GameObject;
         public Transform transform => m_GameObject.transform;
@@ -60,6 +60,7 @@ namespace UnityEngine
         [NonSerialized] readonly List<Coroutine> coroutines = new List<Coroutine>();
 
         static readonly List<MonoBehaviour> all = new List<MonoBehaviour>();
+        static int startDepth;
         static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
 
         /// <summary>Awake the first time, then OnEnable if enabled (the object is active in the hierarchy).</summary>
@@ -142,7 +143,12 @@ namespace UnityEngine
             if (!m_Awoken) { m_Awoken = true; all.Add(this); }
             var c = new Coroutine(this, routine);
             coroutines.Add(c);
-            c.Step();
+            // Runs to its first yield now, as in Unity, unless coroutines keep starting coroutines
+            // synchronously (e.g. a loop over an empty list): past 8 levels it starts next frame.
+            if (startDepth < 8) {
+                startDepth++;
+                try { c.Step(); } finally { startDepth--; }
+            }
             return c;
         }
 

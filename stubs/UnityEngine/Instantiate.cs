@@ -77,7 +77,7 @@ namespace UnityEngine
     /// objects inactive, wire them, then activate.</summary>
     internal static class Placeholders
     {
-        const int MaxDepth = 3;
+        const int MaxDepth = 4;
 
         internal static void Fill(Component c) => Fill(c, c, c.transform, 0, new List<Type>());
 

@@ -132,11 +132,13 @@ namespace UnityEngine
 
     public sealed class Texture2D : Texture
     {
+        Texture2D() { }
         public Texture2D(int width, int height) { m_Width = width; m_Height = height; }
     }
 
     public class RenderTexture : Texture
     {
+        RenderTexture() { }
         public RenderTexture(int width, int height, int depth) { m_Width = width; m_Height = height; }
         public static RenderTexture GetTemporary(int width, int height) => new RenderTexture(width, height, 0);
         public static void ReleaseTemporary(RenderTexture temp) { }
@@ -166,6 +168,7 @@ namespace UnityEngine
         [NonSerialized] readonly HashSet<string> keywords = new HashSet<string>();
         static readonly int colorId = Shader.PropertyToID("_Color"), mainTexId = Shader.PropertyToID("_MainTex");
 
+        Material() { }
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source)
         {

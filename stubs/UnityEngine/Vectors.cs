@@ -132,10 +132,8 @@ namespace UnityEngine
     [Serializable]
     public struct Vector2Int : IEquatable<Vector2Int>
     {
-        [SerializeField] int m_X, m_Y;
-        public Vector2Int(int x, int y) { m_X = x; m_Y = y; }
-        public int x { get => m_X; set => m_X = value; }
-        public int y { get => m_Y; set => m_Y = value; }
+        public int x, y;
+        public Vector2Int(int x, int y) { this.x = x; this.y = y; }
         public static Vector2Int zero => new Vector2Int(0, 0);
         public static Vector2Int one => new Vector2Int(1, 1);
         public static Vector2Int operator +(Vector2Int a, Vector2Int b) => new Vector2Int(a.x + b.x, a.y + b.y);
@@ -143,9 +141,9 @@ namespace UnityEngine
         public static bool operator ==(Vector2Int a, Vector2Int b) => a.Equals(b);
         public static bool operator !=(Vector2Int a, Vector2Int b) => !a.Equals(b);
         public static implicit operator Vector2(Vector2Int v) => new Vector2(v.x, v.y);
-        public bool Equals(Vector2Int o) => m_X == o.m_X && m_Y == o.m_Y;
+        public bool Equals(Vector2Int o) => x == o.x && y == o.y;
         public override bool Equals(object o) => o is Vector2Int v && Equals(v);
-        public override int GetHashCode() => HashCode.Combine(m_X, m_Y);
+        public override int GetHashCode() => HashCode.Combine(x, y);
         public override string ToString() => $"({x}, {y})";
     }
 }
