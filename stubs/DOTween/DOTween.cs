@@ -85,6 +85,9 @@ namespace DG.Tweening
             return n;
         }
 
+        /// <summary>The tweens (not nested ones) that are active and playing.</summary>
+        public static List<Tween> PlayingTweens() => roots.FindAll(t => t.active && t.playing && t.parent == null);
+
         public static int KillAll(bool complete = false)
         {
             int n = 0;
@@ -173,6 +176,7 @@ namespace DG.Tweening
             float d = includeLoops ? t.FullDuration : t.duration;
             return d > 0 ? (includeLoops ? t.full : t.position) / d : t.completed ? 1 : 0;
         }
+        public static int Loops(this Tween t) => t.loops;
         public static bool IsActive(this Tween t) => t.active;
         public static bool IsComplete(this Tween t) => t.completed;
     }

@@ -100,6 +100,9 @@ namespace UniRx.Async
         static readonly List<Func<bool>> timers = new List<Func<bool>>();
         static bool hooked;
 
+        /// <summary>Delays and frame waits not finished yet (not UniTask's API: the host waits on them).</summary>
+        public static int PendingDelays => timers.Count;
+
         /// <summary>Calls step in each frame's Update after this frame until it returns true.</summary>
         static UniTask EachFrame(CancellationToken ct, Func<bool> step)
         {

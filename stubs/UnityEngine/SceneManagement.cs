@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine.SceneManagement and UnityEngine.AsyncOperation. Scenes are built by code the
-// host registers per scene name; a load completes on the next frame.
+// host registers per scene name; a load completes on the next frame, after the new objects' Awake.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -45,7 +46,13 @@ namespace UnityEngine.SceneManagement
         /// <summary>Scene names in build order, and the code that builds each scene (set by the host).</summary>
         public static readonly List<string> BuildScenes = new List<string>();
         public static readonly Dictionary<string, Action> SceneBuilders = new Dictionary<string, Action>();
+        /// <summary>The root objects each loaded scene was built with, for UnloadSceneAsync.</summary>
+        static readonly Dictionary<string, List<GameObject>> roots = new Dictionary<string, List<GameObject>>();
         static Scene active;
+        static int pending;
+
+        /// <summary>True while a load or unload has not completed (not Unity's API: the host waits on it).</summary>
+        public static bool IsLoading => pending > 0;
 
         public static Scene GetActiveScene() => active;
 
@@ -54,30 +61,48 @@ namespace UnityEngine.SceneManagement
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
-            var op = new AsyncOperation();
-            NextFrame(() => {
-                if (mode == LoadSceneMode.Single)
+            return NextFrame(() => {
+                if (mode == LoadSceneMode.Single) {
                     foreach (var g in GameObject.AllRoots)
                         if (!g.dontDestroyOnLoad) Object.DestroyImmediate(g);
-                active = new Scene { name = sceneName, buildIndex = BuildScenes.IndexOf(sceneName) };
+                    roots.Clear();
+                }
+                if (mode == LoadSceneMode.Single || active.name == null)
+                    active = new Scene { name = sceneName, buildIndex = BuildScenes.IndexOf(sceneName) };
+                var before = new HashSet<GameObject>(GameObject.AllRoots);
                 if (SceneBuilders.TryGetValue(sceneName, out var build)) build();
-                op.Complete();
+                roots[sceneName] = GameObject.AllRoots.FindAll(g => !before.Contains(g));
             });
-            return op;
         }
 
+        /// <summary>Destroys the scene's root objects that are still in it (not moved to DontDestroyOnLoad); a
+        /// loaded scene that is left becomes the active one.</summary>
         public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex)
         {
-            var op = new AsyncOperation();
-            NextFrame(op.Complete);
-            return op;
+            return NextFrame(() => {
+                var name = BuildScenes[sceneBuildIndex];
+                if (roots.TryGetValue(name, out var list))
+                    foreach (var g in list)
+                        if (g != null && !g.dontDestroyOnLoad && g.transform.parent == null) Object.DestroyImmediate(g);
+                roots.Remove(name);
+                if (active.name == name && roots.Count > 0)
+                    active = new Scene { name = roots.Keys.Last(), buildIndex = BuildScenes.IndexOf(roots.Keys.Last()) };
+            });
         }
 
-        static void NextFrame(Action a)
+        /// <summary>Runs a at the start of the next frame, then completes the operation.</summary>
+        static AsyncOperation NextFrame(Action a)
         {
+            var op = new AsyncOperation();
+            pending++;
             Action once = null;
-            once = () => { EngineLoop.EarlyUpdate -= once; a(); };
+            once = () => {
+                EngineLoop.EarlyUpdate -= once;
+                try { a(); } finally { pending--; }
+                op.Complete();
+            };
             EngineLoop.EarlyUpdate += once;
+            return op;
         }
     }
 }

@@ -1,0 +1,163 @@
+// The host: the stand-in for Unity's player. It installs the frame loop, calls the
+// [RuntimeInitializeOnLoadMethod] methods, loads scene 0 and runs frames in engine time. When the game
+// waits on the player it prints the text on screen and what can be clicked, hovered or dragged, and reads
+// one command from the console, or from a file given as the argument (a replay); at its end it exits.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Text.RegularExpressions;
+using DG.Tweening;
+using TMPro;
+using UniRx.Async;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Mivitec.Host
+{
+    public static class Program
+    {
+        public static bool Quitting;
+        static bool hooked;
+
+        public static int Main(string[] args)
+        {
+            var input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
+            Boot();
+            while (RunUntilIdle()) {
+                Console.Write(Screen() + "> ");
+                var line = input.ReadLine();
+                if (line == null) break;
+                if (args.Length > 0) Console.WriteLine(line);
+                var error = Command(line);
+                if (error != null) Console.WriteLine(error);
+            }
+            return 0;
+        }
+
+        public static void Boot()
+        {
+            EngineLoop.Install();
+            Scenes.Register();
+            if (!hooked) {
+                hooked = true;
+                Application.quitting += () => {
+                    Quitting = true;
+                    foreach (var b in Live<MonoBehaviour>())
+                        b.GetType().GetMethod("OnApplicationQuit", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(b, null);
+                };
+            }
+            RuntimeInitialize(false);
+            SceneManager.LoadSceneAsync(0).completed += _ => RuntimeInitialize(true);
+        }
+
+        static void RuntimeInitialize(bool afterSceneLoad)
+        {
+            foreach (var m in typeof(Bootstrap).Assembly.GetTypes().SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))) {
+                var a = m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
+                if (a != null && (a.loadType == RuntimeInitializeLoadType.AfterSceneLoad) == afterSceneLoad) m.Invoke(null, null);
+            }
+        }
+
+        /// <summary>Runs frames until the game waits on the player: no scene load, delay or finite tween
+        /// pending for three frames in a row. False once the application quits.</summary>
+        public static bool RunUntilIdle(int maxFrames = 60 * 600)
+        {
+            for (int i = 0, idle = 0; i < maxFrames && idle < 3 && !Quitting; i++) {
+                bool busy = SceneManager.IsLoading || UniTask.PendingDelays > 0 || DOTween.PlayingTweens().Any(t => t.Loops() >= 0);
+                idle = busy ? 0 : idle + 1;
+                try {
+                    EngineLoop.RunFrame();
+                } catch (Exception e) {
+                    Debug.LogException(e);
+                }
+            }
+            return !Quitting;
+        }
+
+        static IEnumerable<T> Live<T>() => GameObject.AllRoots.SelectMany(g => g.GetComponentsInChildren<T>());
+
+        /// <summary>A name for each object by its own name, or its parent's for a generic field name; repeats get #2, #3...</summary>
+        static Dictionary<string, T> Named<T>(IEnumerable<T> items) where T : Component
+        {
+            var d = new Dictionary<string, T>();
+            foreach (var c in items) {
+                var name = (c.name == "button" || c.name == "tooltip") && c.transform.parent != null ? c.transform.parent.name : c.name;
+                var key = name;
+                for (int n = 2; d.ContainsKey(key); n++) key = name + "#" + n;
+                d[key] = c;
+            }
+            return d;
+        }
+
+        public static Dictionary<string, Button> Clickables() =>
+            Named(Live<Button>().Where(b => b.IsInteractable() && b.enabled && b.transform.parent?.GetComponent<SpriteSlider>() == null));
+        public static Dictionary<string, TooltipTrigger> Hoverables() => Named(Live<TooltipTrigger>().Where(t => t.active && !string.IsNullOrEmpty(t.text)));
+        public static Dictionary<string, SpriteSlider> Draggables() => Named(Live<SpriteSlider>());
+
+        /// <summary>The visible texts, then what can be clicked, hovered and dragged.</summary>
+        public static string Screen()
+        {
+            var s = new StringBuilder();
+            foreach (var t in Live<TMP_Text>())
+                if (t.alpha > 0 && t.maxVisibleCharacters > 0 && t.text.Trim() != "")
+                    s.AppendLine("  | " + Regex.Replace(t.text, "<[^>]*>", "").Replace("\n", "\n  | "));
+            s.AppendLine("click: " + string.Join(", ", Clickables().Select(p =>
+                p.Key + (p.Value.transform.parent?.GetComponent<TogglePlus>() is TogglePlus t ? (t.IsOn ? " (on)" : " (off)") : ""))));
+            var hover = Hoverables();
+            if (hover.Count > 0) s.AppendLine("hover: " + string.Join(", ", hover.Keys));
+            var drag = Draggables();
+            if (drag.Count > 0) s.AppendLine("drag: " + string.Join(", ", drag.Select(p => p.Key + " " + p.Value.Value.ToString("0.00", CultureInfo.InvariantCulture))));
+            return s.ToString();
+        }
+
+        /// <summary>click NAME | hover NAME | drag SLIDER VALUE (0..1) | quit. Null when done, else why not.</summary>
+        public static string Command(string line)
+        {
+            var w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            var e = new PointerEventData(EventSystem.current);
+            if (w.Length == 1 && w[0] == "quit")
+                Application.Quit();
+            else if (w.Length == 2 && w[0] == "click" && Clickables().TryGetValue(w[1], out var button)) {
+                button.OnPointerEnter(e);
+                button.OnPointerDown(e);
+                button.OnPointerUp(e);
+                button.OnPointerClick(e);
+                button.OnPointerExit(e);
+            } else if (w.Length == 2 && w[0] == "hover" && Hoverables().TryGetValue(w[1], out var trigger)) {
+                foreach (var t in Live<TooltipTrigger>()) t.OnPointerExit(e);
+                trigger.OnPointerEnter(e);
+            } else if (w.Length == 3 && w[0] == "drag" && Draggables().TryGetValue(w[1], out var slider)
+                       && float.TryParse(w[2], NumberStyles.Float, CultureInfo.InvariantCulture, out var value)) {
+                // A press on the track at that fraction moves the handle there.
+                e.pointerCurrentRaycast = new RaycastResult { worldPosition = slider.fill.transform.position + Vector3.right * slider.width * value };
+                slider.button.OnPointerDown(e);
+                slider.button.OnPointerUp(e);
+            } else
+                return "? " + line.Trim() + " (commands: click NAME, hover NAME, drag SLIDER 0..1, quit)";
+            return null;
+        }
+
+        /// <summary>For tests: quits the running game and destroys every object, DontDestroyOnLoad ones too,
+        /// so that the next Boot starts clean.</summary>
+        public static void Reset()
+        {
+            if (!Quitting) Application.Quit();
+            if (Bootstrap.Instance != null && Bootstrap.Instance.cts != null)
+                try { Bootstrap.Instance.cts.Cancel(); } catch (ObjectDisposedException) { }
+            foreach (var g in GameObject.AllRoots) UnityEngine.Object.DestroyImmediate(g);
+            DOTween.KillAll();
+            // Continuations still waiting on a delay run out here, not in the next test's frames.
+            for (int i = 0; i < 3 || (i < 6000 && UniTask.PendingDelays > 0); i++)
+                try { EngineLoop.RunFrame(); } catch (Exception ex) { Debug.LogException(ex); }
+            SceneMan.onWillLoadScene.RemoveAllListeners();
+            Bootstrap.quitting = Quitting = false;
+            PlayerPrefs.Reload();
+        }
+    }
+}

@@ -1,0 +1,179 @@
+using System;
+using System.IO;
+using System.Linq;
+using Mivitec.Host;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Mivitec.Tests
+{
+    /// <summary>
+    /// The start jobs through the host as the player runs it: its scene table, frames until the game
+    /// waits, and typed commands.
+    /// </summary>
+    [Collection("EngineLoop")]
+    public class HostTests : IDisposable
+    {
+        public HostTests()
+        {
+            File.Delete(SaveManager.GamePath);
+            PlayerPrefs.DeleteAll();
+        }
+
+        public void Dispose() => Program.Reset();
+
+        /// <summary>Inside the test method, so that the game's continuations post to the frame loop.</summary>
+        static void Boot()
+        {
+            Program.Boot();
+            Assert.True(Program.RunUntilIdle());
+        }
+
+        static void Reboot()
+        {
+            Program.Reset();
+            Boot();
+        }
+
+        static void Do(string command)
+        {
+            Assert.Null(Program.Command(command));
+            Program.RunUntilIdle();
+        }
+
+        static SaveManager Saved()
+        {
+            Assert.True(SaveManager.Load(out var save));
+            return save;
+        }
+
+        [Fact]
+        public void TheFirstBootWritesANewRunAndTheNextLoadsIt()
+        {
+            Boot();
+            Assert.Equal(FlowState.Tutorial0, Saved().flowState);
+            Assert.Contains("| BEGIN STORY", Program.Screen());
+            Assert.DoesNotContain("StartOver", Program.Clickables().Keys);
+
+            SaveManager.Instance.flowState = FlowState.Tutorial1;
+            SaveManager.Instance.Save();
+            Reboot();
+            Assert.Equal(FlowState.Tutorial1, SaveManager.Instance.flowState);
+            Assert.Contains("| CONTINUE STORY", Program.Screen());
+            Assert.Contains("StartOver", Program.Clickables().Keys);
+        }
+
+        [Fact]
+        public void SettingsChangedInTheMenuAreThereOnTheNextBoot()
+        {
+            Boot();
+            Do("click Settings");
+            Do("drag musicSlider 0.25");
+            Do("click tooltipsToggle");
+            // The title's menu is settings only, without the quit buttons.
+            Assert.DoesNotContain("quitGame", Program.Clickables().Keys);
+            Do("click menuButton");
+            Assert.False(MenuButton.Instance.gameObject.activeSelf);
+
+            Reboot();
+            Assert.False(Settings.Tooltips);
+            Assert.False(Bootstrap.Instance.menu.tooltipsToggle.IsOn);
+            Assert.Equal(0.25f, Bootstrap.Instance.menu.musicSlider.Value, 3);
+            Assert.Equal(25f, AkSoundEngine.GetRTPCValue(3891337659u), 3);
+        }
+
+        [Fact]
+        public void BeginStoryStartsTheRunAtTheFirstLocation()
+        {
+            Boot();
+            Do("click Continue");
+            Assert.Equal("Game", SceneManager.GetActiveScene().name);
+            Assert.NotNull(SceneController<LocationController>.Instance);
+            Assert.True(Saved().StartedRun);
+            Assert.True(MenuButton.Instance.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void StartOverAsksFirstThenLeavesAFreshRun()
+        {
+            Boot();
+            SaveManager.Instance.StartRun();
+            SaveManager.Instance.flowState = FlowState.Tutorial2;
+            SaveManager.Instance.Save();
+            var runId = SaveManager.Instance.runId;
+            Reboot();
+
+            Do("click StartOver");
+            Assert.Contains("| Are you sure you want to start over?", Program.Screen());
+            Do("click cancelButton");
+            Assert.Equal(FlowState.Tutorial2, Saved().flowState);
+
+            Do("click StartOver");
+            Do("click continueButton");
+            var save = Saved();
+            Assert.Equal(FlowState.Tutorial0, save.flowState);
+            Assert.NotEqual(runId, save.runId);
+        }
+
+        [Fact]
+        public void CreditsOpenBehindTheOverlayAndGoBackToTheTitle()
+        {
+            Boot();
+            Do("click Credits");
+            Assert.NotNull(SceneController<CreditsController>.Instance);
+            Assert.True(TitleController.Instance == null);
+            Assert.False(Bootstrap.Instance.overlay.gameObject.activeSelf);
+
+            var log = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(log);
+            try {
+                Do("click website");
+            } finally {
+                Console.SetOut(console);
+            }
+            Assert.Contains("OpenURL https://example.com/", log.ToString());
+
+            Do("click backButton");
+            Assert.True(TitleController.Instance != null);
+            Assert.Single(GameObject.AllRoots, g => g.GetComponent<Bootstrap>() != null);
+        }
+
+        [Fact]
+        public void QuitEndsTheProgramWithoutSaving()
+        {
+            Boot();
+            Assert.Null(Program.Command("click Quit"));
+            Assert.False(Program.RunUntilIdle());
+            Assert.True(Bootstrap.quitting);
+        }
+
+        [Fact]
+        public void TheInGameMenuQuitsOnlyAfterConfirmation()
+        {
+            Boot();
+            Do("click Continue");
+            Do("click menuButton");
+            Do("click quitGame");
+            Do("click cancelButton");
+            Assert.False(Program.Quitting);
+            Do("click quitGame");
+            Assert.Null(Program.Command("click continueButton"));
+            Assert.False(Program.RunUntilIdle());
+        }
+
+        [Fact]
+        public void TooltipsShowOnHoverUnlessTurnedOff()
+        {
+            Boot();
+            Do("click Continue");
+            Do("hover menuButton");
+            Assert.Contains("| Menu", Program.Screen());
+
+            Settings.Tooltips = false;
+            Do("hover menuButton");
+            Assert.DoesNotContain("| Menu", Program.Screen());
+        }
+    }
+}
