@@ -12,7 +12,7 @@ using UnityEngine.Video;
 
 namespace Mivitec.Host
 {
-    public static class Scenes
+    public static partial class Scenes
     {
         public static void Register()
         {
@@ -21,10 +21,10 @@ namespace Mivitec.Host
             var b = SceneManager.SceneBuilders;
             b["Splash"] = () => Controller<SplashController>("Splash");
             b["Title"] = Title;
-            b["Game"] = () => Controller<LocationController>("Game");
-            b["Map"] = () => Controller<MapController>("Map");
-            b["Store"] = () => Controller<StoreController>("Store");
-            b["Cycle End"] = () => Controller<CycleEndController>("Cycle End");
+            b["Game"] = Game;
+            b["Map"] = Map;
+            b["Store"] = Store;
+            b["Cycle End"] = CycleEnd;
             b["Credits"] = Credits;
         }
 
