@@ -125,6 +125,10 @@ namespace Mivitec.Host
             Move(m.grid, m.tabs[1].page.transform);
             Move(m.itemsGrid, m.tabs[2].page.transform);
             Move(m.calendarGroup.transform, m.tabs[3].page.transform);
+            Pages(m.charactersGrid, 3, 2, 2);
+            Pages(m.itemsGrid, 3, 2, 2);
+            // The deck's fatigue counters (plain, shielded), each on a badge that StackFatigue puts on its card.
+            m.grid.fatigueCounts = new[] { "fatigueCount", "shieldFatigueCount" }.Select(n => Add<TextMeshPro>(Add<Transform>(m.grid, n + "Badge", false), n)).ToArray();
             var page = m.tabs[0].page.transform;
             var toggles = new (TogglePlus, UnityAction<bool>)[] {
                 (m.tutorialsToggle, m.ToggleTutorials), (m.tooltipsToggle, m.ToggleTooltips),
@@ -150,7 +154,26 @@ namespace Mivitec.Host
             m.abilityButtons = Enum.GetNames(typeof(EffectType)).Select(n => Add<AbilityButton>(m.tabs[1].page.transform, n)).ToArray();
             var calendar = m.calendarPrefab.page;
             calendar.days = Enumerable.Range(1, 50).Select(d => Add<CalendarDay>(calendar, "day" + d)).ToArray();
+            // Date strips are sized from the day box's sprite.
+            calendar.dayPrefab.box.sprite = new Sprite();
             return m;
+        }
+
+        /// <summary>A menu grid of pages of cols x rows, with its page dots and arrows.</summary>
+        static void Pages(GridPage g, int pages, int cols, int rows)
+        {
+            g.parents = new Transform[pages];
+            g.grids = new Grid[pages];
+            for (int i = 0; i < pages; i++) {
+                g.parents[i] = Add<Transform>(g, "page" + (i + 1), false);
+                g.grids[i] = Add<Grid>(g.parents[i], "grid");
+                g.grids[i].size = new Vector2Int(cols, rows);
+            }
+            g.blips = Enumerable.Range(1, pages).Select(i => Add<SpriteRenderer>(g.blipParent, "blip" + i)).ToArray();
+            g.blipSprites = new[] { new Sprite() };
+            var name = g.name.Replace("Grid", "");
+            Link(g.leftButton, g.PrevPage).name = name + "Prev";
+            Link(g.rightButton, g.NextPage).name = name + "Next";
         }
 
         static TutorialVideo MakeTutorialVideo(Component parent)
