@@ -82,12 +82,23 @@ namespace Mivitec.Host
 
         static IEnumerable<T> Live<T>() => GameObject.AllRoots.SelectMany(g => g.GetComponentsInChildren<T>());
 
-        /// <summary>A name for each object by its own name, or its parent's for a generic field name; repeats get #2, #3...</summary>
+        /// <summary>A name for each object: on a card, the card's; on a character's frame, the character's id;
+        /// else its own name, or its parent's for a generic field name. Repeats get #2, #3...</summary>
         static Dictionary<string, T> Named<T>(IEnumerable<T> items) where T : Component
         {
             var d = new Dictionary<string, T>();
             foreach (var c in items) {
-                var name = (c.name == "button" || c.name == "tooltip") && c.transform.parent != null ? c.transform.parent.name : c.name;
+                var name = ((c.name == "button" || c.name == "tooltip") && c.transform.parent != null ? c.transform.parent.name : c.name).Replace("(Clone)", "");
+                for (var t = c.transform; t != null; t = t.parent)
+                    if (t.GetComponent<CardView>() is CardView v) {
+                        // A card face down is not told apart.
+                        name = v.back.gameObject.activeSelf ? null : CardName(v.Card);
+                        break;
+                    } else if (t.GetComponent<CharacterSelectButton>() is CharacterSelectButton f && f.data != null) {
+                        name = f.data.id;
+                        break;
+                    }
+                if (name == null) continue;
                 var key = name;
                 for (int n = 2; d.ContainsKey(key); n++) key = name + "#" + n;
                 d[key] = c;
@@ -95,28 +106,83 @@ namespace Mivitec.Host
             return d;
         }
 
+        /// <summary>Buttons that would do something: listened to (beyond a ButtonPlus's own click animation) and
+        /// not faded out.</summary>
         public static Dictionary<string, Button> Clickables() =>
-            Named(Live<Button>().Where(b => b.IsInteractable() && b.enabled && b.transform.parent?.GetComponent<SpriteSlider>() == null));
+            Named(Live<Button>().Where(b => b.IsInteractable() && b.enabled && b.transform.parent?.GetComponent<SpriteSlider>() == null
+                && b.onClick.GetListenerCount() > (b is ButtonPlus ? 1 : 0) && !(b is ButtonPlus p && p.alphaGroup != null && p.alphaGroup.Alpha == 0)));
         public static Dictionary<string, TooltipTrigger> Hoverables() => Named(Live<TooltipTrigger>().Where(t => t.active && !string.IsNullOrEmpty(t.text)));
         public static Dictionary<string, SpriteSlider> Draggables() => Named(Live<SpriteSlider>());
+
+        /// <summary>The player's hand while it waits for a card to be played.</summary>
+        public static PlayerHandView Hand() => Live<PlayerHandView>().FirstOrDefault(h => h.Active && h.cards.Count > 0
+            && h.tcs != null && !h.tcs.Task.GetAwaiter().IsCompleted);
+
+        /// <summary>A card by its symbols, e.g. circle+square>triangle:chain; * marks an accord.</summary>
+        static string CardName(Card c) => c.def.IsFatigue ? "fatigue" : Symbols(c.Input) + ">" + Symbols(c.Output)
+            + (c.effect == EffectType.None ? "" : ":" + c.effect.GetID()) + (c.Shield ? "*" : "");
+
+        static string Symbols(ConnectorType t) => string.Join("+", t.GetIterator().Select(s => s.GetID()));
+
+        static Vector2 ScreenPoint(Camera cam, Vector3 world)
+        {
+            var v = cam.WorldToViewportPoint(world);
+            return new Vector2(v.x * cam.pixelWidth, v.y * cam.pixelHeight);
+        }
+
+        /// <summary>Plays a card as the mouse would: rests on it where the hand lays it out, presses, drags it
+        /// onto the slot (1 is the first right of the anchor) and lets go.</summary>
+        static string Drag(PlayerHandView hand, CardView card, int slot)
+        {
+            var e = new PointerEventData(EventSystem.current);
+            Input.mousePosition = ScreenPoint(hand.cam, hand.transform.TransformPoint(card.DefaultPosition));
+            hand.OnPointerEnter(e);
+            hand.OnPointerDown(e);
+            if (hand.selection != card) return "? the pointer did not find the card";
+            e.dragging = true;
+            hand.OnBeginDrag(e);
+            var from = ScreenPoint(e.pressEventCamera, card.transform.position);
+            e.position = ScreenPoint(e.pressEventCamera, hand.gameController.GetSlot(slot - 1).position);
+            e.delta = e.position - from;
+            hand.OnDrag(e);
+            hand.OnPointerUp(e);
+            hand.OnEndDrag(e);
+            hand.OnPointerExit(e);
+            return null;
+        }
+
+        /// <summary>False once every character has been faded out (as Writer unwrites).</summary>
+        static bool Shown(TMP_Text t)
+        {
+            var colors = t.textInfo.meshInfo[0].colors32;
+            return colors == null || colors.Length == 0 || colors.Any(c => c.a > 0);
+        }
 
         /// <summary>The visible texts, then what can be clicked, hovered and dragged.</summary>
         public static string Screen()
         {
             var s = new StringBuilder();
             foreach (var t in Live<TMP_Text>())
-                if (t.alpha > 0 && t.maxVisibleCharacters > 0 && t.text.Trim() != "")
+                if (t.alpha > 0 && t.maxVisibleCharacters > 0 && t.text.Trim() != "" && Shown(t))
                     s.AppendLine("  | " + Regex.Replace(t.text, "<[^>]*>", "").Replace("\n", "\n  | "));
+            s.Append(Scenes.Status());
             s.AppendLine("click: " + string.Join(", ", Clickables().Select(p =>
                 p.Key + (p.Value.transform.parent?.GetComponent<TogglePlus>() is TogglePlus t ? (t.IsOn ? " (on)" : " (off)") : ""))));
             var hover = Hoverables();
             if (hover.Count > 0) s.AppendLine("hover: " + string.Join(", ", hover.Keys));
             var drag = Draggables();
             if (drag.Count > 0) s.AppendLine("drag: " + string.Join(", ", drag.Select(p => p.Key + " " + p.Value.Value.ToString("0.00", CultureInfo.InvariantCulture))));
+            if (Hand() is PlayerHandView hand) {
+                var game = hand.gameController.runner.game;
+                var rival = hand.npcHandView.cards;
+                s.AppendLine("table: " + string.Join(" | ", game.sequence.Select(CardName)));
+                s.AppendLine("rival: " + rival.Count + " cards" + string.Concat(rival.Where(v => v.Card.revealed).Select(v => ", " + CardName(v.Card))));
+                s.AppendLine("drag: " + string.Join(", ", Named(hand.cards).Keys) + " to slot " + game.sequence.Count);
+            }
             return s.ToString();
         }
 
-        /// <summary>click NAME | hover NAME | drag SLIDER VALUE (0..1) | quit. Null when done, else why not.</summary>
+        /// <summary>click NAME | hover NAME | drag SLIDER VALUE (0..1) | drag CARD SLOT | quit. Null when done, else why not.</summary>
         public static string Command(string line)
         {
             var w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
@@ -138,8 +204,11 @@ namespace Mivitec.Host
                 e.pointerCurrentRaycast = new RaycastResult { worldPosition = slider.fill.transform.position + Vector3.right * slider.width * value };
                 slider.button.OnPointerDown(e);
                 slider.button.OnPointerUp(e);
-            } else
-                return "? " + line.Trim() + " (commands: click NAME, hover NAME, drag SLIDER 0..1, quit)";
+            } else if (w.Length == 3 && w[0] == "drag" && Hand() is PlayerHandView hand && Named(hand.cards).TryGetValue(w[1], out var card)
+                       && int.TryParse(w[2], out var slot) && slot >= 1 && slot <= 5)
+                return Drag(hand, card, slot);
+            else
+                return "? " + line.Trim() + " (commands: click NAME, hover NAME, drag SLIDER 0..1, drag CARD SLOT, quit)";
             return null;
         }
 

@@ -107,6 +107,7 @@ namespace Mivitec.Host
             b.tutorialVideo = MakeTutorialVideo(b);
             b.flowMan = Add<FlowMan>(b, "flowMan");
             b.timeline = MakeTimeline(b);
+            Portraits();
             b.overlayText.gameObject.SetActive(false);
             return b;
         }
@@ -125,7 +126,7 @@ namespace Mivitec.Host
             Move(m.grid, m.tabs[1].page.transform);
             Move(m.itemsGrid, m.tabs[2].page.transform);
             Move(m.calendarGroup.transform, m.tabs[3].page.transform);
-            Pages(m.charactersGrid, 3, 2, 2);
+            Pages(m.charactersGrid, 3, 3, 1);
             Pages(m.itemsGrid, 3, 2, 2);
             // The deck's fatigue counters (plain, shielded), each on a badge that StackFatigue puts on its card.
             m.grid.fatigueCounts = new[] { "fatigueCount", "shieldFatigueCount" }.Select(n => Add<TextMeshPro>(Add<Transform>(m.grid, n + "Badge", false), n)).ToArray();
@@ -156,6 +157,8 @@ namespace Mivitec.Host
             calendar.days = Enumerable.Range(1, 50).Select(d => Add<CalendarDay>(calendar, "day" + d)).ToArray();
             // Date strips are sized from the day box's sprite.
             calendar.dayPrefab.box.sprite = new Sprite();
+            calendar.dateStripPrefab.leftBox.gameObject.SetActive(false);
+            calendar.dateStripPrefab.rightBox.gameObject.SetActive(false);
             return m;
         }
 

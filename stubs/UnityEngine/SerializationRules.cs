@@ -75,6 +75,11 @@ namespace UnityEngine
             if (t.IsPrimitive || t.IsEnum || t.Assembly == StubAssembly && t.IsValueType || depth >= 10 || !IsPlain(t)) return v;
             var c = t.IsValueType ? v : New(t);
             CopyFields(v, c, map, depth + 1);
+            // A listener on an object of the copy is kept, on the copy's object (as Unity's persistent calls are).
+            if (v is Events.UnityEventBase ev && map != null)
+                foreach (var d in ev.Listeners)
+                    if (d.Target is Object o && map.TryGetValue(o, out var m))
+                        ((Events.UnityEventBase)c).Listeners.Add(Delegate.CreateDelegate(d.GetType(), m, d.Method));
             return c;
         }
     }

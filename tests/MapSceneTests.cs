@@ -1,0 +1,184 @@
+using System;
+using System.IO;
+using System.Linq;
+using Ink.Runtime;
+using Mivitec.Host;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Mivitec.Tests
+{
+    /// <summary>
+    /// The map jobs through the host as the player runs them: FlowRunner's Map state, FlowMan and the
+    /// "Map" scene's MapController from the scene table, driven by typed commands.
+    /// </summary>
+    [Collection("EngineLoop")]
+    public class MapSceneTests : IDisposable
+    {
+        public MapSceneTests()
+        {
+            File.Delete(SaveManager.GamePath);
+            PlayerPrefs.DeleteAll();
+        }
+
+        public void Dispose() => Program.Reset();
+
+        /// <summary>
+        /// A run in cycle 1 waiting on the map at Pachenco on the given day, Old Marae and its two roads just
+        /// unlocked (queued for their reveal) and this cycle's roadside events all seen.
+        /// </summary>
+        static SaveManager OnMapAtPachenco(int day)
+        {
+            foreach (var type in new[] { typeof(MasterEventData), typeof(MasterLocationData), typeof(MasterRoadData), typeof(MasterNPCData), typeof(GlobalData), typeof(PlayerData), typeof(MasterSpecialEventData) })
+                ((ScriptableSingleton)Resources.Load(type.Name, type)).Init();
+            var save = SaveManager.Create(PlayerData.Instance.cards).InitX(new Story(Resources.Load<TextAsset>("story").text));
+            var flow = new FlowRunner(save);
+            flow.BeginCycle();
+            flow.EndCycle();
+            flow.BeginCycle();
+            save.InitDeck(PlayerData.Instance.cards);
+            save.AddTime(day - 1);
+            save.story.AddListItem("locations", "pachenco");
+            save.story.AddListItem("roads", "home_pachenco");
+            save.CurrentLocation = "pachenco";
+            save.story.DidEnterLocation("pachenco");
+            foreach (var (list, id) in new[] { ("locations", "old_marae"), ("roads", "old_marae_pachenco"), ("roads", "home_old_marae") }) {
+                save.story.AddListItem(list, id);
+                save.Unlock(new BarkLine { unlockSource = list, unlockId = id, unlockNpc = "nadine" });
+            }
+            save.seenSpecialEvents.AddRange(MasterSpecialEventData.Instance.data.Where(d => !d.IsLocationEvent).Select(d => d.id));
+            save.flowState = FlowState.Map;
+            save.StartRun();
+            return save;
+        }
+
+        /// <summary>Saves the run and continues it from the title, inside the test method so that the game's
+        /// continuations post to the frame loop.</summary>
+        static void Boot(SaveManager save)
+        {
+            save.Save();
+            Program.Boot();
+            Assert.True(Program.RunUntilIdle());
+            Do("click Continue");
+        }
+
+        static void Do(string command)
+        {
+            Assert.Null(Program.Command(command));
+            Program.RunUntilIdle();
+        }
+
+        static FlowState SavedState()
+        {
+            Assert.True(SaveManager.Load(out var save));
+            return save.flowState;
+        }
+
+        /// <summary>The run as the next start loads it.</summary>
+        static SaveManager Reloaded()
+        {
+            Program.Reset();
+            Program.Boot();
+            Assert.True(Program.RunUntilIdle());
+            return SaveManager.Instance;
+        }
+
+        [Fact]
+        public void ATripToAChosenPlaceSpendsItsCostInDays()
+        {
+            Boot(OnMapAtPachenco(5));
+            Assert.NotNull(SceneController<MapController>.Instance);
+            // The new place and roads were revealed before the map took input.
+            Assert.Empty(SaveManager.Instance.revealNodes.Concat(SaveManager.Instance.revealRoads));
+            Do("click old_marae");
+            Assert.Contains("| An old meeting house by the sea.", Program.Screen());
+            Assert.Equal(7, Timeline.Instance.target);
+
+            Do("click continueButton");
+            Assert.Equal("Game", SceneManager.GetActiveScene().name);
+            var save = Reloaded();
+            Assert.Equal((7, "old_marae", FlowState.ChooseEvent), (save.Time, save.CurrentLocation, save.flowState));
+            // A first visit within the days left is revealed on the next map.
+            Assert.Equal(new[] { "old_marae" }, save.revealNodes);
+        }
+
+        [Fact]
+        public void ATripPastDay50EndsAtHome()
+        {
+            Boot(OnMapAtPachenco(49));
+            Do("click old_marae");
+            Do("click continueButton");
+            Assert.Contains("| Your truck can't hold up on trips this long. Time to return home.", Program.Screen());
+            Assert.Equal(FlowState.Map, SavedState());
+
+            Do("click continueButton");
+            var save = Reloaded();
+            Assert.Equal((50, "home"), (save.Time, save.CurrentLocation));
+            Assert.NotEqual(FlowState.Map, save.flowState);
+        }
+
+        [Fact]
+        public void TheTimelinePreviewsTheArrivalAndCountsTheFatigueGained()
+        {
+            Boot(OnMapAtPachenco(28));
+            var timeline = Timeline.Instance;
+            // The main quest's day is marked on the strip.
+            Assert.StartsWith(timeline.mainQuestTooltip, timeline.dayNumbers[29].tooltip.text);
+            Assert.Equal("x2", timeline.fatigueCountText.text);
+            Do("click home");
+            Assert.Equal(31, timeline.target);
+            Do("click old_marae");
+            Assert.Equal(30, timeline.target);
+
+            // Day 30 is a fatigue day: its card is added on arrival, after the fatigue tutorial's first showing.
+            Do("click continueButton");
+            Assert.True(TutorialVideo.Instance.root.activeSelf);
+            Do("click closeTutorial");
+            Assert.Equal("x3", timeline.fatigueCountText.text);
+            Assert.Equal(-29 * timeline.elementWidth, timeline.daysParent.localPosition.x);
+            var save = Reloaded();
+            Assert.Equal((30, 3), (save.Time, save.GetFatigueCount()));
+            Assert.True(save.HasTutorialFlag(TutorialType.Fatigue));
+        }
+
+        [Fact]
+        public void GoingHomeMidTripAsksFirst()
+        {
+            Boot(OnMapAtPachenco(5));
+            Do("click home");
+            Do("click continueButton");
+            Assert.Contains("| Are you sure you want to return home?", Program.Screen());
+            Do("click cancelButton");
+            Assert.Equal((5, "pachenco"), (SaveManager.Instance.Time, SaveManager.Instance.CurrentLocation));
+
+            Do("click continueButton");
+            Do("click continueButton");
+            Assert.Equal("home", Reloaded().CurrentLocation);
+        }
+
+        [Fact]
+        public void StopsPreviewWhoWillBeThereAndUnreachableOnesSayHowToGetThere()
+        {
+            var save = OnMapAtPachenco(5);
+            save.story.RemoveListItem("roads", "old_marae_pachenco");
+            save.story.RemoveListItem("roads", "home_old_marae");
+            save.revealRoads.Clear();
+            save.story.AddListItem("hidden_npcs", "nadine");
+            save.SeeNPC("dog");
+            Boot(save);
+
+            var map = SceneController<MapController>.Instance;
+            string[] Icons() => map.characterIcons.Where(i => i.sprite != null)
+                .Select(i => i.sprite.name + (i.sharedMaterial == map.characterDesaturateMaterial ? " (nothing new)" : "")).ToArray();
+            Do("click pachenco");
+            Assert.Equal(new[] { "dog" }, Icons());
+            Do("click home");
+            Assert.Equal(new[] { "unseen (nothing new)" }, Icons());
+            Assert.Equal(5, SaveManager.Instance.Time);
+
+            Do("hover old_maraeNoContent");
+            Assert.Contains("| Folks in nearby towns may be able to tell you how to get here.", Program.Screen());
+        }
+    }
+}

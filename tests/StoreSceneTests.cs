@@ -1,0 +1,224 @@
+using System;
+using System.IO;
+using System.Linq;
+using Mivitec.Host;
+using UnityEngine;
+using Xunit;
+
+namespace Mivitec.Tests
+{
+    /// <summary>
+    /// The end and start of a cycle at the store, the cycle-end illustration, the endings and the credits,
+    /// quitting to the title and the menu's progress pages, through the host as the player runs them. A late
+    /// state is reached by setting up a save with SaveManager's own API and booting it.
+    /// </summary>
+    [Collection("EngineLoop")]
+    public class StoreSceneTests : IDisposable
+    {
+        readonly StringWriter log = new StringWriter();
+        readonly TextWriter console = Console.Out;
+
+        public StoreSceneTests()
+        {
+            File.Delete(SaveManager.GamePath);
+            PlayerPrefs.DeleteAll();
+            Console.SetOut(log);
+        }
+
+        public void Dispose()
+        {
+            Console.SetOut(console);
+            Program.Reset();
+        }
+
+        static void Boot()
+        {
+            Program.Boot();
+            Assert.True(Program.RunUntilIdle());
+        }
+
+        static void Do(string command)
+        {
+            Assert.Null(Program.Command(command));
+            Program.RunUntilIdle();
+        }
+
+        static SaveManager Saved()
+        {
+            Assert.True(SaveManager.Load(out var save));
+            return save;
+        }
+
+        static uint State(uint group)
+        {
+            AkSoundEngine.GetState(group, out var state);
+            return state;
+        }
+
+        /// <summary>
+        /// A run in cycle 1 with the starting deck, set up further and saved, then booted and continued
+        /// from the title.
+        /// </summary>
+        static void StartFrom(Action<SaveManager, FlowRunner> setUp)
+        {
+            Boot();
+            var save = SaveManager.Instance;
+            var flow = new FlowRunner(save);
+            flow.BeginCycle();
+            flow.EndCycle();
+            flow.BeginCycle();
+            save.InitDeck(PlayerData.Instance.cards);
+            save.StartRun();
+            setUp(save, flow);
+            save.Save();
+            Program.Reset();
+            Boot();
+            Do("click Continue");
+        }
+
+        /// <summary>The next cycle, as the cycle-end illustration leaves it.</summary>
+        static void NextCycle(FlowRunner flow)
+        {
+            flow.EndCycle();
+            flow.BeginCycle();
+        }
+
+        /// <summary>Home again after a trip on day 26 with two fatigue cards and the ribbon.</summary>
+        static void BackHome(SaveManager save)
+        {
+            save.AddTime(25);
+            save.story.SetVariable("left_home", 1);
+            save.story.AddListItem("items", "ribbon");
+            save.flowState = FlowState.EndCycleStore;
+        }
+
+        [Fact]
+        public void ACycleEndsAtTheStoreAndTheNextBeginsThereOnDayOne()
+        {
+            StartFrom((save, flow) => BackHome(save));
+            Assert.Equal(Sound.Location_store, State(Sound.Location));
+            Assert.Equal(2, SaveManager.Instance.GetFatigueCount());
+            // The trip's items are unpacked; the timeline rewinds to day 1 behind the scrim.
+            Do("click continueButton");
+            Assert.Equal(0, Timeline.Instance.daysParent.localPosition.x);
+            Assert.Equal(Sound.Location_trip_over, State(Sound.Location));
+            Assert.Equal(FlowState.EndCycleIllustration, Saved().flowState);
+            Assert.Contains("| The truck rolls home at the end of trip 1.", Program.Screen());
+
+            // One click plays the illustration, the next leaves it.
+            Do("click continueButton");
+            Do("click continueButton");
+            var save = SaveManager.Instance;
+            Assert.Equal(FlowState.BeginCycleStore, Saved().flowState);
+            Assert.Equal((2, 1, 0), (save.Cycle, save.Time, save.GetFatigueCount()));
+            Assert.Contains("Analytics cycle_end", log.ToString());
+            Assert.Equal(Sound.GameCycle_cycle_02, State(Sound.GameCycle));
+
+            // A trader bought the ribbon and tells of the Old Marae.
+            Do("click item1");
+            Assert.Contains("| A trader took the ribbon.", Program.Screen());
+            Do("click next");
+            Assert.Contains("| A trader told me about Old Marae.", Program.Screen());
+            Do("click next");
+            Do("click continueButton");
+            Assert.Equal(FlowState.ChooseEvent, Saved().flowState);
+            Assert.Equal("home", save.CurrentLocation);
+            Assert.Empty(save.GetInventory());
+            Assert.True(save.Locations.ContainsItemNamed("old_marae"));
+            Assert.Contains("Analytics cycle_start", log.ToString());
+        }
+
+        [Fact]
+        public void WhatABuyerToldIsKeptOnlyIfTheSaleIsRead()
+        {
+            StartFrom((save, flow) => {
+                NextCycle(flow);
+                save.story.AddListItem("items", "ribbon");
+                save.flowState = FlowState.BeginCycleStore;
+            });
+            Do("click continueButton");
+            Assert.Equal(FlowState.ChooseEvent, Saved().flowState);
+            Assert.False(SaveManager.Instance.Locations.ContainsItemNamed("old_marae"));
+            Assert.Empty(Saved().calendar[2].locations);
+        }
+
+        [Fact]
+        public void QuittingToTheTitleReloadsTheLastSave()
+        {
+            StartFrom((save, flow) => {
+                NextCycle(flow);
+                save.story.AddListItem("items", "ribbon");
+                save.flowState = FlowState.BeginCycleStore;
+            });
+            Do("click item1");
+            Do("click next");
+            Do("click next");
+            Assert.True(SaveManager.Instance.Locations.ContainsItemNamed("old_marae"));
+
+            Do("click menuButton");
+            Do("click settingsTab");
+            Do("click quitToTitle");
+            Do("click continueButton");
+            Assert.True(TitleController.Instance != null);
+            Assert.False(SaveManager.Instance.Locations.ContainsItemNamed("old_marae"));
+
+            Do("click Continue");
+            Assert.NotNull(SceneController<StoreController>.Instance);
+            Do("click continueButton");
+            Assert.Equal(FlowState.ChooseEvent, Saved().flowState);
+        }
+
+        [Fact]
+        public void TheMenuShowsTheRunsCharactersDeckAndItems()
+        {
+            StartFrom((save, flow) => {
+                foreach (var npc in new[] { "elias", "dog", "nadine" })
+                    save.SeeNPC(npc);
+                save.AddEventHistory("dog_intro", true, "bone", false);
+                save.story.AddListItem("items", "bone");
+                BackHome(save);
+            });
+            Do("click menuButton");
+            Do("click cardsTab");
+            var screen = Program.Screen();
+            Assert.Contains("| Elias", screen);
+            Assert.Contains("| Dog", screen);
+            Assert.Contains("| A stranger", screen);
+            // Eight cards and the two fatigue cards stacked as one.
+            var menu = Bootstrap.Instance.menu;
+            Assert.Equal(9, menu.grid.views.Count);
+            Assert.Equal("2", menu.grid.fatigueCounts[0].text);
+            // The unseen rider's silhouette is on the next page.
+            Do("click charactersNext");
+            Assert.Contains("charactersPrev", Program.Clickables().Keys);
+
+            Do("click itemsTab");
+            Assert.Equal(2, menu.itemsGrid.Count);
+        }
+
+        [Fact]
+        public void TheCalendarStrikesOutTheOldCycleOnlyTheFirstTime()
+        {
+            StartFrom((save, flow) => {
+                NextCycle(flow);
+                save.CurrentLocation = "pachenco";
+                save.Unlock(new BarkLine { unlockSource = "roads", unlockId = "home_old_marae", unlockNpc = "nadine" });
+                // Met Nadine, so the cycle number shows.
+                save.story.SetKnot("event_nadine_welcome");
+                save.story.GetStitchText("init");
+                save.story.GetStitchText("sequence_0_start");
+                save.flowState = FlowState.BeginCycleStore;
+            });
+            Do("click menuButton");
+            var calendar = Bootstrap.Instance.menu.calendarGroup.GetComponentsInChildren<Calendar>()[0];
+            Assert.Equal(("2", 1f), (calendar.cycleText.text, calendar.cycleHighlight.color.a));
+            Do("hover roadTooltip");
+            Assert.Contains("| Nadine showed me the road from Bartow to Old Marae.", Program.Screen());
+
+            Do("click menuButton");
+            Do("click menuButton");
+            calendar = Bootstrap.Instance.menu.calendarGroup.GetComponentsInChildren<Calendar>()[0];
+            Assert.Equal(("2", 0f), (calendar.cycleText.text, calendar.cycleHighlight.color.a));
+        }
+    }
+}
