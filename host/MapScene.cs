@@ -43,6 +43,8 @@ namespace Mivitec.Host
             m.railroad.gameObject.SetActive(false);
             m.notRailroad.gameObject.SetActive(false);
             m.characterIcons = Enumerable.Range(0, 3).Select(i => Add<SpriteRenderer>(m.characterIconsGroup, "characterIcon")).ToArray();
+            // Continue comes in with the info card of a chosen stop (MapController's card sequence turns it on).
+            m.continueButton.interactable = false;
             m.roadRevealMaskPrefab.sprite = new Sprite();
             m.specialEventPrefab = MakeSpecialEventPopup(m.specialEventPrefab);
             m.gameObject.SetActive(true);

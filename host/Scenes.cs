@@ -128,8 +128,7 @@ namespace Mivitec.Host
             Move(m.calendarGroup.transform, m.tabs[3].page.transform);
             Pages(m.charactersGrid, 3, 3, 1);
             Pages(m.itemsGrid, 3, 2, 2);
-            // The deck's fatigue counters (plain, shielded), each on a badge that StackFatigue puts on its card.
-            m.grid.fatigueCounts = new[] { "fatigueCount", "shieldFatigueCount" }.Select(n => Add<TextMeshPro>(Add<Transform>(m.grid, n + "Badge", false), n)).ToArray();
+            Cards(m.grid);
             var page = m.tabs[0].page.transform;
             var toggles = new (TogglePlus, UnityAction<bool>)[] {
                 (m.tutorialsToggle, m.ToggleTutorials), (m.tooltipsToggle, m.ToggleTooltips),

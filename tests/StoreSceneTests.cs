@@ -83,6 +83,29 @@ namespace Mivitec.Tests
             flow.BeginCycle();
         }
 
+        /// <summary>
+        /// Plays the encounter on screen until its outro: pages through text and plays a card that matches
+        /// the table's last card, or to lose one that does not.
+        /// </summary>
+        static void Play(bool win)
+        {
+            for (int i = 0; i < 100; i++) {
+                var clicks = Program.Clickables().Keys;
+                var hand = Program.Hand();
+                if (clicks.Contains("closeTutorial")) Do("click closeTutorial");
+                else if (clicks.Contains("advanceTextButton")) Do("click advanceTextButton");
+                else if (clicks.Contains("introButton")) Do("click introButton");
+                else if (hand != null) {
+                    // The hand's cards in order, as the screen names them: "drag: NAME, NAME... to slot N".
+                    var names = Program.Screen().Split('\n').Last(l => l.StartsWith("drag: ")).Substring(6).Split(" to slot ")[0].Split(", ");
+                    var sequence = hand.gameController.runner.game.sequence;
+                    var match = hand.cards.FindIndex(v => sequence.Last().MatchesNext(v.Card) == win);
+                    Do($"drag {names[Math.Max(match, 0)]} {sequence.Count}");
+                } else
+                    return;
+            }
+        }
+
         /// <summary>Home again after a trip on day 26 with two fatigue cards and the ribbon.</summary>
         static void BackHome(SaveManager save)
         {
@@ -90,6 +113,70 @@ namespace Mivitec.Tests
             save.story.SetVariable("left_home", 1);
             save.story.AddListItem("items", "ribbon");
             save.flowState = FlowState.EndCycleStore;
+        }
+
+        [Fact]
+        public void AfterTheFifthCycleTheEpiloguePlaysAndTheCreditsLeaveAFreshSave()
+        {
+            StartFrom((save, flow) => {
+                for (int c = 1; c < 5; c++)
+                    NextCycle(flow);
+                save.AddTime(20);
+                save.flowState = FlowState.EndCycleIllustration;
+            });
+            Do("click continueButton");
+            Do("click continueButton");
+            Assert.Equal(FlowState.End, Saved().flowState);
+            Assert.Equal(Sound.GameCycle_cycle_06, State(Sound.GameCycle));
+            Assert.Equal(("10 Years Later", "pachenco"), (Bootstrap.Instance.overlayText.text, SaveManager.Instance.CurrentLocation));
+            Assert.Contains("| Elias is grown and home for a visit.", Program.Screen());
+
+            Play(true);
+            Do("click continueButton");
+            Assert.NotNull(SceneController<CreditsController>.Instance);
+            Assert.Contains("Analytics run_end", log.ToString());
+            var saved = Saved();
+            Assert.Equal((FlowState.Tutorial0, false), (saved.flowState, saved.StartedRun));
+            Do("click backButton");
+            Assert.Contains("| BEGIN STORY", Program.Screen());
+        }
+
+        [Fact]
+        public void AWonEndingEventLeadsToItsSecretEnding()
+        {
+            StartFrom((save, flow) => {
+                for (int c = 1; c < 5; c++)
+                    NextCycle(flow);
+                save.CurrentLocation = "pachenco";
+                save.flowState = FlowState.ChooseEvent;
+            });
+            Do("click klaus");
+            Do("click continueButton");
+            Play(true);
+            Do("click continueButton");
+            Assert.Equal((FlowState.SecretEnd, "klaus_secret"), (Saved().flowState, Saved().currentEvent));
+            Assert.Equal(Sound.Location_ending_ride_off, State(Sound.Location));
+            Assert.Contains("| I rode off with Klaus and never looked back.", Program.Screen());
+
+            Do("click continueButton");
+            Assert.NotNull(SceneController<CreditsController>.Instance);
+            Assert.Equal(FlowState.Tutorial0, Saved().flowState);
+        }
+
+        [Fact]
+        public void TheEarthquakeShakesTheStoreInCycleFourAndDropsEveryOtherItem()
+        {
+            StartFrom((save, flow) => {
+                for (int c = 1; c < 4; c++)
+                    NextCycle(flow);
+                save.story.AddListItem("items", "bone");
+                save.story.AddListItem("items", "ribbon");
+                save.flowState = FlowState.BeginCycleStore;
+            });
+            Assert.Equal(Sound.Location_event_postearthquake, State(Sound.Location));
+            Assert.Equal(new[] { -25f, 0f }, SceneController<StoreController>.Instance.items.Select(i => i.transform.localPosition.y));
+            // Both were sold, the bone to Nadine and the ribbon to a trader.
+            Assert.Equal(2, Program.Clickables().Keys.Count(k => k.StartsWith("item")));
         }
 
         [Fact]
