@@ -16,8 +16,9 @@ namespace Mivitec.Host
             var titleGroup = Add<Transform>(l, "titleGroup");
             Move(l.locationTitleText, titleGroup);
             Move(l.underlineText, titleGroup).gameObject.SetActive(false);
-            l.characterSelectPrefab = MakeCharacterSelect();
-            l.gameControllerPrefab = MakeGameController();
+            // Prefabs are assets: built once, then instantiated by each visit.
+            l.characterSelectPrefab = Replace(l.characterSelectPrefab, characterSelectPrefab ?? (characterSelectPrefab = MakeCharacterSelect()));
+            l.gameControllerPrefab = Replace(l.gameControllerPrefab, gameControllerPrefab ?? (gameControllerPrefab = MakeGameController()));
             MakeSpecialEventPopup(l.specialEventPopup);
             // Shown for a secret ending (LocationController.Init).
             l.endingPopup.gameObject.SetActive(false);
@@ -55,6 +56,8 @@ namespace Mivitec.Host
         }
 
         static CardView cardPrefab;
+        static CharacterSelectController characterSelectPrefab;
+        static GameController gameControllerPrefab;
 
         /// <summary>The card prefab of both players, the grids and the deck page.</summary>
         static CardView CardPrefab
@@ -63,9 +66,9 @@ namespace Mivitec.Host
             {
                 if (cardPrefab != null) return cardPrefab;
                 var c = cardPrefab = Renderers(Prefab<CardView>("card"));
+                c.back.gameObject.SetActive(false);
                 // Only a card in a grid is clicked (CardView.Togglize).
                 Link(c.toggle.button, c.toggle.Toggle).enabled = false;
-                c.toggleHitbox.enabled = false;
                 return c;
             }
         }
@@ -79,7 +82,6 @@ namespace Mivitec.Host
         static CharacterSelectController MakeCharacterSelect()
         {
             var c = Renderers(Prefab<CharacterSelectController>("characterSelect"));
-            c.framePrefab = Renderers(Prefab<CharacterSelectButton>("character"));
             // The top row is laid out from the buttons' sprites (LayoutTop).
             foreach (var b in new[] { c.moveOnButton, c.endCycleButton }) b.animationTarget.gameObject.AddComponent<SpriteRenderer>();
             c.endCycleButton.gameObject.SetActive(false);
@@ -118,8 +120,10 @@ namespace Mivitec.Host
                 }
             }
             g.anchorView = Replace(g.anchorView, Object.Instantiate(CardPrefab, g.anchorParent));
+            // Shown once a card is chosen (Execute(ChooseCard)).
             g.chooseCardContinue.gameObject.SetActive(false);
-            g.advanceTextButton.gameObject.SetActive(false);
+            // The listen prompt: its text goes with its group, whose sprite and text materials dissolve.
+            Move(g.promptText, g.promptGroup);
             g.promptGroup.mats = new[] { new Material((Shader)null), new Material((Shader)null) };
             return g;
         }
@@ -136,6 +140,10 @@ namespace Mivitec.Host
         {
             p.gameObject.SetActive(false);
             Cards(p.grid);
+            // Shown once the player has picked a card (Preview).
+            p.chooseCardContinue.gameObject.SetActive(false);
+            // Init and Go hide the groups of the prompt, the location icon and the accept button.
+            foreach (var c in new Component[] { p.prompt, p.locationIcon, p.ok, p.cancel }) Move(c, Add<Transform>(p, c.name + "Group"));
             return p;
         }
     }

@@ -119,7 +119,7 @@ namespace Mivitec.Host
             && h.tcs != null && !h.tcs.Task.GetAwaiter().IsCompleted);
 
         /// <summary>A card by its symbols, e.g. circle+square>triangle:chain; * marks an accord.</summary>
-        static string CardName(Card c) => c.def.IsFatigue ? "fatigue" : Symbols(c.Input) + ">" + Symbols(c.Output)
+        public static string CardName(Card c) => c.def.IsFatigue ? "fatigue" : Symbols(c.Input) + ">" + Symbols(c.Output)
             + (c.effect == EffectType.None ? "" : ":" + c.effect.GetID()) + (c.Shield ? "*" : "");
 
         static string Symbols(ConnectorType t) => string.Join("+", t.GetIterator().Select(s => s.GetID()));
@@ -130,12 +130,15 @@ namespace Mivitec.Host
             return new Vector2(v.x * cam.pixelWidth, v.y * cam.pixelHeight);
         }
 
-        /// <summary>Plays a card as the mouse would: rests on it where the hand lays it out, presses, drags it
-        /// onto the slot (1 is the first right of the anchor) and lets go.</summary>
+        /// <summary>Plays a card as the mouse would: rests on the card's wedge of the fanned hand (where
+        /// HandView.Update looks), presses, drags it onto the slot (1 is the first right of the anchor) and lets go.</summary>
         static string Drag(PlayerHandView hand, CardView card, int slot)
         {
             var e = new PointerEventData(EventSystem.current);
-            Input.mousePosition = ScreenPoint(hand.cam, hand.transform.TransformPoint(card.DefaultPosition));
+            int n = hand.cards.Count, wedge = n - 1 - hand.cards.IndexOf(card);
+            var a = (hand.angle * (wedge + 0.5f) - (hand.angle * n / 2 - 90)) * Mathf.Deg2Rad;
+            var nucleus = hand.transform.position + Vector3.down * hand.radius;
+            Input.mousePosition = ScreenPoint(hand.cam, nucleus + new Vector3(Mathf.Cos(a), Mathf.Sin(a)) * hand.radius);
             hand.OnPointerEnter(e);
             hand.OnPointerDown(e);
             if (hand.selection != card) return "? the pointer did not find the card";
@@ -164,7 +167,7 @@ namespace Mivitec.Host
             var s = new StringBuilder();
             foreach (var t in Live<TMP_Text>())
                 if (t.alpha > 0 && t.maxVisibleCharacters > 0 && t.text.Trim() != "" && Shown(t))
-                    s.AppendLine("  | " + Regex.Replace(t.text, "<[^>]*>", "").Replace("\n", "\n  | "));
+                    s.AppendLine("  | " + Regex.Replace(Regex.Replace(t.text.Trim(), "<sprite name=\"?([^\">]*)\"?>", "[$1]"), "<[^>]*>", "").Replace("\n", "\n  | "));
             s.Append(Scenes.Status());
             s.AppendLine("click: " + string.Join(", ", Clickables().Select(p =>
                 p.Key + (p.Value.transform.parent?.GetComponent<TogglePlus>() is TogglePlus t ? (t.IsOn ? " (on)" : " (off)") : ""))));

@@ -119,6 +119,33 @@ namespace Mivitec.Tests
         }
 
         [Fact]
+        public void ARoadsideEventIsRolledWithTheSavesSeededDrawsAndChangesTheDeck()
+        {
+            var save = OnMapAtPachenco(5);
+            save.seenSpecialEvents.Remove("special_remove_and_copy");
+            save.ss = 12345;
+            var deck = save.playerDeck.ToList();
+            Boot(save);
+            Do("click old_marae");
+            Do("click continueButton");
+            Assert.Contains("| A hitchhiker wants to trade stories.", Program.Screen());
+            // The drive stopped on the event's day, a day of this two-day road.
+            Assert.Equal(6, SaveManager.Instance.Time);
+
+            // Remove one card and copy another: circle>square's slot takes a copy of a card drawn from the save's seed.
+            Do("click ok");
+            Do("click circle>square");
+            Do("click chooseCardContinue");
+            Do("click continueButton");
+            save = Reloaded();
+            Assert.Equal(7, save.Time);
+            Assert.Contains("special_remove_and_copy", save.seenSpecialEvents);
+            var slot = deck.FindIndex(c => c.def.input == ConnectorType.Circle && c.def.output == ConnectorType.Square);
+            deck[slot] = deck[1];
+            Assert.Equal(deck, save.playerDeck);
+        }
+
+        [Fact]
         public void TheTimelinePreviewsTheArrivalAndCountsTheFatigueGained()
         {
             Boot(OnMapAtPachenco(28));

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Mivitec.Host;
@@ -56,8 +57,8 @@ namespace Mivitec.Tests
         }
 
         /// <summary>
-        /// A run in cycle 1 with the starting deck, set up further and saved, then booted and continued
-        /// from the title.
+        /// A run in cycle 1 with the starting deck and a fixed seed, set up further and saved, then booted
+        /// and continued from the title.
         /// </summary>
         static void StartFrom(Action<SaveManager, FlowRunner> setUp)
         {
@@ -69,6 +70,8 @@ namespace Mivitec.Tests
             flow.BeginCycle();
             save.InitDeck(PlayerData.Instance.cards);
             save.StartRun();
+            // The same deals every time.
+            save.ss = 1;
             setUp(save, flow);
             save.Save();
             Program.Reset();
@@ -84,10 +87,10 @@ namespace Mivitec.Tests
         }
 
         /// <summary>
-        /// Plays the encounter on screen until its outro: pages through text and plays a card that matches
-        /// the table's last card, or to lose one that does not.
+        /// Plays the talk on screen until its outro: pages through text and plays the hand's first card (with
+        /// AllMatch's deck every card matches).
         /// </summary>
-        static void Play(bool win)
+        static void Play()
         {
             for (int i = 0; i < 100; i++) {
                 var clicks = Program.Clickables().Keys;
@@ -95,15 +98,16 @@ namespace Mivitec.Tests
                 if (clicks.Contains("closeTutorial")) Do("click closeTutorial");
                 else if (clicks.Contains("advanceTextButton")) Do("click advanceTextButton");
                 else if (clicks.Contains("introButton")) Do("click introButton");
-                else if (hand != null) {
-                    // The hand's cards in order, as the screen names them: "drag: NAME, NAME... to slot N".
-                    var names = Program.Screen().Split('\n').Last(l => l.StartsWith("drag: ")).Substring(6).Split(" to slot ")[0].Split(", ");
-                    var sequence = hand.gameController.runner.game.sequence;
-                    var match = hand.cards.FindIndex(v => sequence.Last().MatchesNext(v.Card) == win);
-                    Do($"drag {names[Math.Max(match, 0)]} {sequence.Count}");
-                } else
-                    return;
+                else if (hand != null) Do($"drag {Program.CardName(hand.cards[0].Card)} {hand.gameController.runner.game.sequence.Count}");
+                else return;
             }
+        }
+
+        /// <summary>Five cards that take and give every symbol, so that every card played matches.</summary>
+        static List<PlayerCardDef> AllMatch()
+        {
+            var any = ConnectorType.Circle | ConnectorType.Triangle | ConnectorType.Square;
+            return Enumerable.Range(0, 5).Select(_ => new PlayerCardDef(new CardDef { input = any, output = any })).ToList();
         }
 
         /// <summary>Home again after a trip on day 26 with two fatigue cards and the ribbon.</summary>
@@ -122,6 +126,7 @@ namespace Mivitec.Tests
                 for (int c = 1; c < 5; c++)
                     NextCycle(flow);
                 save.AddTime(20);
+                save.playerDeck = AllMatch();
                 save.flowState = FlowState.EndCycleIllustration;
             });
             Do("click continueButton");
@@ -131,7 +136,7 @@ namespace Mivitec.Tests
             Assert.Equal(("10 Years Later", "pachenco"), (Bootstrap.Instance.overlayText.text, SaveManager.Instance.CurrentLocation));
             Assert.Contains("| Elias is grown and home for a visit.", Program.Screen());
 
-            Play(true);
+            Play();
             Do("click continueButton");
             Assert.NotNull(SceneController<CreditsController>.Instance);
             Assert.Contains("Analytics run_end", log.ToString());
@@ -148,11 +153,12 @@ namespace Mivitec.Tests
                 for (int c = 1; c < 5; c++)
                     NextCycle(flow);
                 save.CurrentLocation = "pachenco";
+                save.playerDeck = AllMatch();
                 save.flowState = FlowState.ChooseEvent;
             });
             Do("click klaus");
             Do("click continueButton");
-            Play(true);
+            Play();
             Do("click continueButton");
             Assert.Equal((FlowState.SecretEnd, "klaus_secret"), (Saved().flowState, Saved().currentEvent));
             Assert.Equal(Sound.Location_ending_ride_off, State(Sound.Location));
