@@ -12,44 +12,26 @@ namespace Mivitec.Tests
     /// the card encounter with its results and deck building, and a special location. A later state is reached
     /// by setting up a save with SaveManager's own API and booting it.
     /// </summary>
-    [Collection("EngineLoop")]
-    public class GameSceneTests : IDisposable
+    public class GameSceneTests : HostTest
     {
         readonly StringWriter log = new StringWriter();
         readonly TextWriter console = Console.Out;
 
         public GameSceneTests()
         {
-            File.Delete(SaveManager.GamePath);
-            PlayerPrefs.DeleteAll();
             Console.SetOut(log);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             Console.SetOut(console);
-            Program.Reset();
+            base.Dispose();
             // The scene ran without an error logged.
             Assert.DoesNotContain("Exception", log.ToString());
         }
 
-        static void Boot()
-        {
-            Program.Boot();
-            Assert.True(Program.RunUntilIdle());
-        }
 
-        static void Do(string command)
-        {
-            Assert.Null(Program.Command(command));
-            Program.RunUntilIdle();
-        }
 
-        static SaveManager Saved()
-        {
-            Assert.True(SaveManager.Load(out var save));
-            return save;
-        }
 
         /// <summary>
         /// A run in cycle 1 at the location, choosing whom to talk to, with the deck given (cards named as

@@ -12,23 +12,9 @@ namespace Mivitec.Tests
     /// The start jobs through the host as the player runs it: its scene table, frames until the game
     /// waits, and typed commands.
     /// </summary>
-    [Collection("EngineLoop")]
-    public class HostTests : IDisposable
+    public class HostTests : HostTest
     {
-        public HostTests()
-        {
-            File.Delete(SaveManager.GamePath);
-            PlayerPrefs.DeleteAll();
-        }
 
-        public void Dispose() => Program.Reset();
-
-        /// <summary>Inside the test method, so that the game's continuations post to the frame loop.</summary>
-        static void Boot()
-        {
-            Program.Boot();
-            Assert.True(Program.RunUntilIdle());
-        }
 
         static void Reboot()
         {
@@ -36,17 +22,7 @@ namespace Mivitec.Tests
             Boot();
         }
 
-        static void Do(string command)
-        {
-            Assert.Null(Program.Command(command));
-            Program.RunUntilIdle();
-        }
 
-        static SaveManager Saved()
-        {
-            Assert.True(SaveManager.Load(out var save));
-            return save;
-        }
 
         [Fact]
         public void TheFirstBootWritesANewRunAndTheNextLoadsIt()

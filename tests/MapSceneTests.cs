@@ -13,17 +13,8 @@ namespace Mivitec.Tests
     /// The map jobs through the host as the player runs them: FlowRunner's Map state, FlowMan and the
     /// "Map" scene's MapController from the scene table, driven by typed commands.
     /// </summary>
-    [Collection("EngineLoop")]
-    public class MapSceneTests : IDisposable
+    public class MapSceneTests : HostTest
     {
-        public MapSceneTests()
-        {
-            File.Delete(SaveManager.GamePath);
-            PlayerPrefs.DeleteAll();
-        }
-
-        public void Dispose() => Program.Reset();
-
         /// <summary>
         /// A run in cycle 1 waiting on the map at Pachenco on the given day, Old Marae and its two roads just
         /// unlocked (queued for their reveal) and this cycle's roadside events all seen.
@@ -63,11 +54,6 @@ namespace Mivitec.Tests
             Do("click Continue");
         }
 
-        static void Do(string command)
-        {
-            Assert.Null(Program.Command(command));
-            Program.RunUntilIdle();
-        }
 
         static FlowState SavedState()
         {

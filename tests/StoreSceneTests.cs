@@ -13,42 +13,24 @@ namespace Mivitec.Tests
     /// quitting to the title and the menu's progress pages, through the host as the player runs them. A late
     /// state is reached by setting up a save with SaveManager's own API and booting it.
     /// </summary>
-    [Collection("EngineLoop")]
-    public class StoreSceneTests : IDisposable
+    public class StoreSceneTests : HostTest
     {
         readonly StringWriter log = new StringWriter();
         readonly TextWriter console = Console.Out;
 
         public StoreSceneTests()
         {
-            File.Delete(SaveManager.GamePath);
-            PlayerPrefs.DeleteAll();
             Console.SetOut(log);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             Console.SetOut(console);
-            Program.Reset();
+            base.Dispose();
         }
 
-        static void Boot()
-        {
-            Program.Boot();
-            Assert.True(Program.RunUntilIdle());
-        }
 
-        static void Do(string command)
-        {
-            Assert.Null(Program.Command(command));
-            Program.RunUntilIdle();
-        }
 
-        static SaveManager Saved()
-        {
-            Assert.True(SaveManager.Load(out var save));
-            return save;
-        }
 
         static uint State(uint group)
         {
