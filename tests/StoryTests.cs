@@ -130,13 +130,13 @@ namespace Mivitec.Tests
             save.CurrentLocation = "store";
             Play(save, Events[2].id, true);
 
-            // Arriving home, Elias's enter event tells of Pachenco and the road there.
+            // Arriving home, Elias's enter event tells of Pachenco and the road there, even when lost.
             save.CurrentLocation = "home";
             Assert.True(story.WillEnterLocation("home", out var knot));
             Assert.Equal("elias_home", StoryPlus.KnotToEventID(knot));
-            Play(save, "elias_home", true);
+            Play(save, "elias_home", false);
             Assert.Equal("sad", Sound.GetMood());
-            Assert.Equal(1, story.GetEliasReputation());
+            Assert.Equal(0, story.GetEliasReputation());
             Assert.True(story.story.state.VisitCountAtPathString("event_elias_home.exit") > 0);
             Assert.False(story.WillEnterLocation("home", out _));
             story.DidEnterLocation("home");

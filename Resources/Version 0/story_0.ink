@@ -280,9 +280,10 @@ Elias at Home -> DONE
 Elias is packing a bag. -> DONE
 = sequence_0_start
 I heard about a town called Pachenco. # exp happy # locations pachenco
+The road starts right outside. # exp neutral # roads home_pachenco
 -> DONE
 = sequence_0_end
-The road starts right outside. # exp neutral # roads home_pachenco
+Let's go before it gets dark. # exp happy
 -> DONE
 = strike_0(by_player)
 You never listen. # exp mad
