@@ -34,8 +34,13 @@ namespace Mivitec.Host
                 var line = input.ReadLine();
                 if (line == null) break;
                 if (args.Length > 0) Console.WriteLine(line);
-                var error = Command(line);
-                if (error != null) Console.WriteLine(error);
+                try {
+                    var error = Command(line);
+                    if (error != null) Console.WriteLine(error);
+                } catch (Exception e) {
+                    // As Unity's event system does, a handler's exception is logged and the game goes on.
+                    Debug.LogException(e);
+                }
             }
             return 0;
         }
@@ -106,11 +111,15 @@ namespace Mivitec.Host
             return d;
         }
 
-        /// <summary>Buttons that would do something: listened to (beyond a ButtonPlus's own click animation) and
-        /// not faded out.</summary>
-        public static Dictionary<string, Button> Clickables() =>
-            Named(Live<Button>().Where(b => b.IsInteractable() && b.enabled && b.transform.parent?.GetComponent<SpriteSlider>() == null
+        /// <summary>Buttons that would do something: listened to (beyond a ButtonPlus's own click animation), not
+        /// faded out and not behind an open popup.</summary>
+        public static Dictionary<string, Button> Clickables()
+        {
+            var popup = Live<MonoBehaviour>().LastOrDefault(b => b.GetType().Name.EndsWith("Popup") && b.isActiveAndEnabled)?.GetComponentsInChildren<Button>();
+            return Named(Live<Button>().Where(b => b.IsInteractable() && b.enabled && b.transform.parent?.GetComponent<SpriteSlider>() == null
+                && (popup == null || popup.Contains(b))
                 && b.onClick.GetListenerCount() > (b is ButtonPlus ? 1 : 0) && !(b is ButtonPlus p && p.alphaGroup != null && p.alphaGroup.Alpha == 0)));
+        }
         public static Dictionary<string, TooltipTrigger> Hoverables() => Named(Live<TooltipTrigger>().Where(t => t.active && !string.IsNullOrEmpty(t.text)));
         public static Dictionary<string, SpriteSlider> Draggables() => Named(Live<SpriteSlider>());
 

@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine.Random: one global xorshift128 generator whose State can be saved and restored.
+// It starts from the same seed in every process, so the same save and the same typed commands replay the same run.
 using System;
 
 namespace UnityEngine
@@ -13,7 +14,7 @@ namespace UnityEngine
 
         static State s;
 
-        static Random() => InitState(Environment.TickCount);
+        static Random() => InitState(0);
 
         public static State state { get => s; set => s = value; }
 
