@@ -29,9 +29,6 @@ namespace Mivitec.Tests
             base.Dispose();
         }
 
-
-
-
         static uint State(uint group)
         {
             AkSoundEngine.GetState(group, out var state);
@@ -179,6 +176,8 @@ namespace Mivitec.Tests
             Assert.Equal(Sound.Location_trip_over, State(Sound.Location));
             Assert.Equal(FlowState.EndCycleIllustration, Saved().flowState);
             Assert.Contains("| The truck rolls home at the end of trip 1.", Program.Screen());
+            // The story's illustration_dog picks the layer without the dog, who was never met.
+            Assert.Equal("trip", CycleEndController.Instance.renderers[0].sprite.name);
 
             // One click plays the illustration, the next leaves it.
             Do("click continueButton");
