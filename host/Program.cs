@@ -115,9 +115,9 @@ namespace Mivitec.Host
         /// faded out and not behind an open popup.</summary>
         public static Dictionary<string, Button> Clickables()
         {
-            var popup = Live<MonoBehaviour>().LastOrDefault(b => b.GetType().Name.EndsWith("Popup") && b.isActiveAndEnabled)?.GetComponentsInChildren<Button>();
+            var popupButtons = Live<MonoBehaviour>().LastOrDefault(b => b.GetType().Name.EndsWith("Popup") && b.isActiveAndEnabled)?.GetComponentsInChildren<Button>();
             return Named(Live<Button>().Where(b => b.IsInteractable() && b.enabled && b.transform.parent?.GetComponent<SpriteSlider>() == null
-                && (popup == null || popup.Contains(b))
+                && (popupButtons == null || popupButtons.Contains(b))
                 && b.onClick.GetListenerCount() > (b is ButtonPlus ? 1 : 0) && !(b is ButtonPlus p && p.alphaGroup != null && p.alphaGroup.Alpha == 0)));
         }
         public static Dictionary<string, TooltipTrigger> Hoverables() => Named(Live<TooltipTrigger>().Where(t => t.active && !string.IsNullOrEmpty(t.text)));

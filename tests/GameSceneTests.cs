@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Mivitec.Host;
 using UnityEngine;
@@ -14,24 +13,12 @@ namespace Mivitec.Tests
     /// </summary>
     public class GameSceneTests : HostTest
     {
-        readonly StringWriter log = new StringWriter();
-        readonly TextWriter console = Console.Out;
-
-        public GameSceneTests()
-        {
-            Console.SetOut(log);
-        }
-
         public override void Dispose()
         {
-            Console.SetOut(console);
             base.Dispose();
             // The scene ran without an error logged.
             Assert.DoesNotContain("Exception", log.ToString());
         }
-
-
-
 
         /// <summary>
         /// A run in cycle 1 at the location, choosing whom to talk to, with the deck given (cards named as

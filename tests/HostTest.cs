@@ -12,13 +12,22 @@ namespace Mivitec.Tests
     [Collection("EngineLoop")]
     public abstract class HostTest : IDisposable
     {
+        /// <summary>What the game printed (logs, analytics, opened links) during the test.</summary>
+        protected readonly StringWriter log = new StringWriter();
+        readonly TextWriter console = Console.Out;
+
         protected HostTest()
         {
             File.Delete(SaveManager.GamePath);
             PlayerPrefs.DeleteAll();
+            Console.SetOut(log);
         }
 
-        public virtual void Dispose() => Program.Reset();
+        public virtual void Dispose()
+        {
+            Console.SetOut(console);
+            Program.Reset();
+        }
 
         /// <summary>Inside the test method, so that the game's continuations post to the frame loop.</summary>
         protected static void Boot()

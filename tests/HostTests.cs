@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Mivitec.Host;
 using UnityEngine;
@@ -101,14 +100,7 @@ namespace Mivitec.Tests
             Assert.True(TitleController.Instance == null);
             Assert.False(Bootstrap.Instance.overlay.gameObject.activeSelf);
 
-            var log = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(log);
-            try {
-                Do("click website");
-            } finally {
-                Console.SetOut(console);
-            }
+            Do("click website");
             Assert.Contains("OpenURL https://example.com/", log.ToString());
 
             Do("click backButton");

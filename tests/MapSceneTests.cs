@@ -21,8 +21,7 @@ namespace Mivitec.Tests
         /// </summary>
         static SaveManager OnMapAtPachenco(int day)
         {
-            foreach (var type in new[] { typeof(MasterEventData), typeof(MasterLocationData), typeof(MasterRoadData), typeof(MasterNPCData), typeof(GlobalData), typeof(PlayerData), typeof(MasterSpecialEventData) })
-                ((ScriptableSingleton)Resources.Load(type.Name, type)).Init();
+            TestSetup.InitData();
             var save = SaveManager.Create(PlayerData.Instance.cards).InitX(new Story(Resources.Load<TextAsset>("story").text));
             var flow = new FlowRunner(save);
             flow.BeginCycle();

@@ -20,12 +20,7 @@ namespace Mivitec.Tests
         /// </summary>
         static SaveManager NewSave()
         {
-            Resources.Load<MasterEventData>("MasterEventData").Init();
-            Resources.Load<MasterLocationData>("MasterLocationData").Init();
-            Resources.Load<MasterRoadData>("MasterRoadData").Init();
-            Resources.Load<MasterNPCData>("MasterNPCData").Init();
-            Resources.Load<GlobalData>("GlobalData").Init();
-            Resources.Load<PlayerData>("PlayerData").Init();
+            TestSetup.InitData();
             return SaveManager.Create(PlayerData.Instance.tutorialCards).InitX(NewStory());
         }
 

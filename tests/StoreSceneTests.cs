@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Mivitec.Host;
 using UnityEngine;
@@ -15,20 +14,6 @@ namespace Mivitec.Tests
     /// </summary>
     public class StoreSceneTests : HostTest
     {
-        readonly StringWriter log = new StringWriter();
-        readonly TextWriter console = Console.Out;
-
-        public StoreSceneTests()
-        {
-            Console.SetOut(log);
-        }
-
-        public override void Dispose()
-        {
-            Console.SetOut(console);
-            base.Dispose();
-        }
-
         static uint State(uint group)
         {
             AkSoundEngine.GetState(group, out var state);

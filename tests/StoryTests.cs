@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Ink.Runtime;
 using UnityEngine;
@@ -17,18 +16,8 @@ namespace Mivitec.Tests
 
         static StoryTests()
         {
-            if (Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH") == null)
-            {
-                Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "mivitec-tests-" + Guid.NewGuid()));
-            }
-
-            storyJson = new Ink.Compiler(File.ReadAllText(Path.Combine(Resources.Root, "story.ink"))).Compile().ToJson();
-            Resources.Load<MasterEventData>("MasterEventData").Init();
-            Resources.Load<MasterLocationData>("MasterLocationData").Init();
-            Resources.Load<MasterRoadData>("MasterRoadData").Init();
-            Resources.Load<MasterNPCData>("MasterNPCData").Init();
-            Resources.Load<MasterDateData>("MasterDateData").Init();
-            Resources.Load<MasterSpecialEventData>("MasterSpecialEventData").Init();
+            storyJson = Resources.Load<TextAsset>("story").text;
+            TestSetup.InitData();
         }
 
         static List<EventData> Events => MasterEventData.Instance.data;

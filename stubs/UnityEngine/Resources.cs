@@ -17,7 +17,7 @@ namespace UnityEngine
         static readonly Dictionary<string, string> compiledInk = new Dictionary<string, string>();
 
         /// <summary>The Resources folder.</summary>
-        public static string Root { get; set; } = FindRoot();
+        static readonly string Root = FindRoot();
 
         static string FindRoot()
         {
