@@ -241,7 +241,7 @@ namespace Mivitec
 
         public void ChooseDeckBuildCards(CardDef add, PlayerCardDef remove)
         {
-            // Removes every deck entry equal to remove, not just the first one.
+            // Removes the one deck entry chosen, not every copy of it.
             save.playerDeck.RemoveElementWhere(cd => cd == remove);
             save.playerDeck.Add(new PlayerCardDef(add));
         }

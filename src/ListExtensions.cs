@@ -33,9 +33,13 @@ namespace Mivitec
         }
 
         /// <summary>
-        /// Removes every match, not just the first.
+        /// Removes the first match only.
         /// </summary>
-        public static void RemoveElementWhere<T>(this List<T> list, Predicate<T> match) => list.RemoveAll(match);
+        public static void RemoveElementWhere<T>(this List<T> list, Predicate<T> match)
+        {
+            var i = list.FindIndex(match);
+            if (i >= 0) list.RemoveAt(i);
+        }
 
         /// <summary>
         /// The index a card played at the end of the sequence takes.

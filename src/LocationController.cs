@@ -98,7 +98,7 @@ namespace Mivitec
 			}
 
 			// Audio is set before the load transition so it changes underneath it.
-			await SceneMan.LoadIn("Game", OverlayTransitionType.Wave);
+			await SceneMan.LoadIn("Game", secretEnd ? OverlayTransitionType.Splotch : OverlayTransitionType.Wave);
 
 			var showText = state == FlowState.Tutorial2 || state == FlowState.End;
 

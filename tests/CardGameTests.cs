@@ -310,7 +310,7 @@ namespace Mivitec.Tests
             Lib.GetCardsToAdd(deck, played, filters, result);
             Assert.Equal(new[] { D(T, T, EffectType.Listen), D(S, S), D(T, S, EffectType.Chain) }, result);
 
-            // Through the runner: fatigue is never offered for removal, and every copy of the removed card goes.
+            // Through the runner: fatigue is never offered for removal, and one copy of the removed card goes.
             var e = Event(1, 1, 5);
             e.overrideDeck = e.overrideDeckBuilding = true;
             e.deck = new DeckDef { anchor = D(C, C), cards = new List<CardDef>() };
@@ -322,7 +322,7 @@ namespace Mivitec.Tests
             Assert.Equal(result, add);
             Assert.DoesNotContain(remove, p => p.def.IsFatigue);
             runner.ChooseDeckBuildCards(add[0], P(D(C, C)));
-            Assert.Equal(new[] { P(D(C, T, EffectType.Chain)), P(CardDef.Fatigue), P(add[0]) }, save.playerDeck);
+            Assert.Equal(new[] { P(D(C, T, EffectType.Chain)), P(CardDef.Fatigue), P(D(C, C)), P(add[0]) }, save.playerDeck);
         }
 
         [Fact]

@@ -242,18 +242,19 @@ namespace Mivitec.Tests
         [Fact]
         public void AfterATalkTheDeckGainsOneOfTheRivalsCardsAndLosesOne()
         {
-            StartAt("pachenco", Five);
+            // Two equal cards: removing one of them keeps the other.
+            StartAt("pachenco", new[] { "circle>square", "square>circle", "triangle>circle", "circle>triangle", "triangle>circle" });
             Do("click continueButton");
             // Square leads the dog to its only card that takes it, which chains.
             Play(true, "circle>square");
             Do("click continueButton");
             Assert.DoesNotContain("continueButton", Program.Clickables().Keys);
             Do("click square>circle:chain");
-            Do("click triangle>circle");
+            Do("click triangle>circle#2");
             Do("click continueButton");
             var deck = Names(Saved());
             Assert.Contains("square>circle:chain", deck);
-            Assert.DoesNotContain("triangle>circle", deck);
+            Assert.Single(deck, "triangle>circle");
             Assert.Equal(5, deck.Length);
         }
 
