@@ -24,6 +24,7 @@ namespace Mivitec.Host
     {
         public static bool Quitting;
         static bool hooked;
+        static TooltipTrigger hovered;
 
         public static int Main(string[] args)
         {
@@ -112,10 +113,12 @@ namespace Mivitec.Host
         }
 
         /// <summary>Buttons that would do something: listened to (beyond a ButtonPlus's own click animation), not
-        /// faded out and not behind an open popup.</summary>
+        /// faded out and not behind an open popup, or the open menu (whose panel takes the pointer).</summary>
         public static Dictionary<string, Button> Clickables()
         {
-            var popupButtons = Live<MonoBehaviour>().LastOrDefault(b => b.GetType().Name.EndsWith("Popup") && b.isActiveAndEnabled)?.GetComponentsInChildren<Button>();
+            var menuButton = MenuButton.Instance != null && MenuButton.Instance.IsMenuShowing ? MenuButton.Instance : null;
+            var popupButtons = Live<MonoBehaviour>().LastOrDefault(b => b.GetType().Name.EndsWith("Popup") && b.isActiveAndEnabled)?.GetComponentsInChildren<Button>()
+                ?? menuButton?.menu.GetComponentsInChildren<Button>().Append(menuButton.button).ToArray();
             return Named(Live<Button>().Where(b => b.IsInteractable() && b.enabled && b.transform.parent?.GetComponent<SpriteSlider>() == null
                 && (popupButtons == null || popupButtons.Contains(b))
                 && b.onClick.GetListenerCount() > (b is ButtonPlus ? 1 : 0) && !(b is ButtonPlus p && p.alphaGroup != null && p.alphaGroup.Alpha == 0)));
@@ -199,6 +202,9 @@ namespace Mivitec.Host
         {
             var w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
             var e = new PointerEventData(EventSystem.current);
+            // The pointer leaves what it last hovered, as a moving mouse would.
+            if (hovered != null) hovered.OnPointerExit(e);
+            hovered = null;
             if (w.Length == 1 && w[0] == "quit")
                 Application.Quit();
             else if (w.Length == 2 && w[0] == "click" && Clickables().TryGetValue(w[1], out var button)) {
@@ -208,8 +214,7 @@ namespace Mivitec.Host
                 button.OnPointerClick(e);
                 button.OnPointerExit(e);
             } else if (w.Length == 2 && w[0] == "hover" && Hoverables().TryGetValue(w[1], out var trigger)) {
-                foreach (var t in Live<TooltipTrigger>()) t.OnPointerExit(e);
-                trigger.OnPointerEnter(e);
+                (hovered = trigger).OnPointerEnter(e);
             } else if (w.Length == 3 && w[0] == "drag" && Draggables().TryGetValue(w[1], out var slider)
                        && float.TryParse(w[2], NumberStyles.Float, CultureInfo.InvariantCulture, out var value)) {
                 // A press on the track at that fraction moves the handle there.

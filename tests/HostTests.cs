@@ -46,8 +46,12 @@ namespace Mivitec.Tests
             Do("click Settings");
             Do("drag musicSlider 0.25");
             Do("click tooltipsToggle");
-            // The title's menu is settings only, without the quit buttons.
+            Do("click windowedToggle");
+            Do("click prevResolution");
+            Do("click applyResolution");
+            // The title's menu is settings only, without the quit buttons, and covers the title's own.
             Assert.DoesNotContain("quitGame", Program.Clickables().Keys);
+            Assert.DoesNotContain("Continue", Program.Clickables().Keys);
             Do("click menuButton");
             Assert.False(MenuButton.Instance.gameObject.activeSelf);
 
@@ -56,6 +60,9 @@ namespace Mivitec.Tests
             Assert.False(Bootstrap.Instance.menu.tooltipsToggle.IsOn);
             Assert.Equal(0.25f, Bootstrap.Instance.menu.musicSlider.Value, 3);
             Assert.Equal(25f, AkSoundEngine.GetRTPCValue(3891337659u), 3);
+            // The player keeps the screen mode itself.
+            Assert.True(Bootstrap.Instance.menu.windowedToggle.IsOn);
+            Assert.Equal("1280 x 720", Bootstrap.Instance.menu.resolutionText.text);
         }
 
         [Fact]
@@ -138,6 +145,9 @@ namespace Mivitec.Tests
             Do("click Continue");
             Do("hover menuButton");
             Assert.Contains("| Menu", Program.Screen());
+            // The pointer leaves it for the next command.
+            Do("click introButton");
+            Assert.DoesNotContain("| Menu", Program.Screen());
 
             Settings.Tooltips = false;
             Do("hover menuButton");

@@ -14,11 +14,12 @@ namespace UnityEngine
         public int height { get; set; }
     }
 
+    /// <summary>The resolution and full-screen mode are kept between runs, as Unity's player keeps them, with the PlayerPrefs.</summary>
     public static class Screen
     {
-        public static int width { get; private set; } = 1920;
-        public static int height { get; private set; } = 1080;
-        public static bool fullScreen { get; set; } = true;
+        public static int width { get => PlayerPrefs.GetInt("Screenmanager Resolution Width", 1920); private set => PlayerPrefs.SetInt("Screenmanager Resolution Width", value); }
+        public static int height { get => PlayerPrefs.GetInt("Screenmanager Resolution Height", 1080); private set => PlayerPrefs.SetInt("Screenmanager Resolution Height", value); }
+        public static bool fullScreen { get => PlayerPrefs.GetInt("Screenmanager Fullscreen mode", 1) == 1; set => PlayerPrefs.SetInt("Screenmanager Fullscreen mode", value ? 1 : 0); }
         public static Resolution[] resolutions => new[] {
             new Resolution { width = 1280, height = 720 },
             new Resolution { width = 1920, height = 1080 } };
