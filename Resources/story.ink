@@ -1,7 +1,10 @@
 // The story. The data set (Resources/*.json) uses the ids defined here:
-//   locations: home_past, store (neither on the map), home, pachenco, old_marae (special)
-//   roads: home_pachenco, home_old_marae, old_marae_pachenco
-//   npcs: mom, elias, dog, nadine, klaus; store visitor: trader
+//   locations: home_past, store (neither on the map), home, pachenco, old_marae (special), anka,
+//     bukam_boro, hara (an end location: no road goes there)
+//   roads: home_pachenco, home_old_marae, old_marae_pachenco, anka_pachenco,
+//     anka_bukam_boro (the railroad in cycles 3 and 5)
+//   npcs: mom, elias, dog, nadine, klaus, miriam (at bukam_boro; an obituary in cycle 5);
+//     store visitor: trader
 //   events, in MasterEventData order (npc, where, cycle); each has 1 sequence and 1 strike,
 //   nadine_welcome has 2 of each:
 //     tutorial_intro (mom, home_past, 0), tutorial_elias (elias, home_past, 0),
@@ -33,10 +36,13 @@ VAR visits_store = 0
 VAR visits_home = 0
 VAR visits_pachenco = 0
 VAR visits_old_marae = 0
+VAR visits_anka = 0
+VAR visits_bukam_boro = 0
+VAR visits_hara = 0
 
-LIST locations = (home), pachenco, old_marae
-LIST roads = home_pachenco, home_old_marae, old_marae_pachenco
-LIST npcs = mom, elias, dog, nadine, klaus
+LIST locations = (home), pachenco, old_marae, anka, bukam_boro, hara
+LIST roads = home_pachenco, home_old_marae, old_marae_pachenco, anka_pachenco, anka_bukam_boro
+LIST npcs = mom, elias, dog, nadine, klaus, miriam
 VAR npcs_met = ()
 VAR hidden_npcs = ()
 LIST items = bone, ribbon
@@ -88,6 +94,9 @@ EXTERNAL seen_mad(npc)
         ~ here += klaus
     }
 }
+{ loc == "bukam_boro":
+    ~ here += miriam
+}
 ~ return here
 
 // The next event id on an npc's thread, or "".
@@ -124,6 +133,7 @@ EXTERNAL seen_mad(npc)
 - "dog": Dog
 - "nadine": {npcs_met ? nadine:Nadine|A stranger}
 - "klaus": Klaus
+- "miriam": Miriam
 - "trader": A trader
 }
 
@@ -132,10 +142,14 @@ EXTERNAL seen_mad(npc)
 - "home": The house in Bartow, quieter every year.
 - "pachenco": A river town with an inn and a noisy market.
 - "old_marae": An old meeting house by the sea.
+- "anka": A timber town where the railroad begins.
+- "bukam_boro": A mining town at the end of the line.
+- "hara": A town past the hills. The road there washed out long ago.
 - "elias": My son. He wants to see the world.
 - "dog": A scruffy dog that sleeps by the inn.
 - "nadine": {seen_mad("nadine"):Nadine will not speak to me.|Nadine keeps the inn.}
 - "klaus": A rider passing through.
+- "miriam": {cycle == 5:Miriam, who taught the whole valley to read, died this spring.|My old teacher keeps the schoolhouse open.}
 }
 
 === function ending_text(npc) ===
@@ -365,6 +379,11 @@ Elias Needs Wood -> DONE
 Elias stops you at the door. -> DONE
 = sequence_0_start
 Can you bring back wood for my boat? # exp neutral
+They cut timber at Anka, up the river from Pachenco. # exp neutral # locations anka
+The river road leaves from the market there. # exp neutral # roads anka_pachenco
+Miriam still teaches in Bukam Boro, past Anka. # exp happy # locations bukam_boro
+The railroad runs there, some years. # exp neutral # roads anka_bukam_boro
+Past it lies Hara, but no road goes there now. # exp sad # locations hara
 -> DONE
 = sequence_0_end
 Thanks! # exp happy

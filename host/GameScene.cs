@@ -86,6 +86,8 @@ namespace Mivitec.Host
             foreach (var b in new[] { c.moveOnButton, c.endCycleButton }) b.animationTarget.gameObject.AddComponent<SpriteRenderer>();
             c.endCycleButton.gameObject.SetActive(false);
             c.moveOnButton.gameObject.AddComponent<TooltipTrigger>();
+            // Continue comes in with a character who has an event (Init turns it on); a place with nobody keeps it off.
+            c.continueButton.interactable = false;
             return c;
         }
 

@@ -10,7 +10,8 @@ namespace Mivitec.Host
     public static partial class Scenes
     {
         /// <summary>One node per location on the map (all but the intro's past home and the store), round a
-        /// circle, and one road per road of the data, a straight curve between its two nodes.</summary>
+        /// circle, and one road per road of the data, a straight curve between its two nodes; the railroad road
+        /// is the scene's two alternatives, drawn as rails and as a plain road, of which MapController keeps one.</summary>
         static void Map()
         {
             var m = Root("Map").AddComponent<MapController>();
@@ -28,8 +29,10 @@ namespace Mivitec.Host
                 node.transform.localPosition = new Vector3(Mathf.Cos(angle), Mathf.Sin(angle)) * 3;
                 m.allNodes.Add(node);
             }
-            foreach (var r in MasterRoadData.Instance.data) {
-                var road = Add<CubicBezier>(m.edgeGroup, r.Id).gameObject.AddComponent<Road>();
+            Road Drawn(Road road) { road.gameObject.AddComponent<CubicBezier>(); return road; }
+            foreach (var r in MasterRoadData.Instance.data)
+            foreach (var road in r.IsRailroadRoad ? new[] { Drawn(m.railroad), Drawn(m.notRailroad) }
+                : new[] { Add<CubicBezier>(m.edgeGroup, r.Id).gameObject.AddComponent<Road>() }) {
                 road.node0 = m.allNodes.Find(n => n.data == r.location0);
                 road.node1 = m.allNodes.Find(n => n.data == r.location1);
                 var spline = road.GetComponent<SpriteShapeController>().spline;
@@ -39,9 +42,6 @@ namespace Mivitec.Host
                 road.gameObject.AddComponent<SpriteShapeRenderer>().sharedMaterials = new[] { new Material((Shader)null), new Material((Shader)null) };
                 m.allRoads.Add(road);
             }
-            // The railroad's two alternative roads are not in this data; their blank stand-ins stay hidden.
-            m.railroad.gameObject.SetActive(false);
-            m.notRailroad.gameObject.SetActive(false);
             m.characterIcons = Enumerable.Range(0, 3).Select(i => Add<SpriteRenderer>(m.characterIconsGroup, "characterIcon")).ToArray();
             // Continue comes in with the info card of a chosen stop (MapController's card sequence turns it on).
             m.continueButton.interactable = false;

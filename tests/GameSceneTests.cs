@@ -294,6 +294,16 @@ namespace Mivitec.Tests
         }
 
         [Fact]
+        public void InTheLastCycleMiriamIsAnObituaryAtBukamBoro()
+        {
+            StartAt("bukam_boro", Five, save => save.Cycle = 5);
+            Assert.Contains("| Miriam, who taught the whole valley to read, died this spring.", Program.Screen());
+            Assert.True(SaveManager.Instance.IsCharacterNew("miriam"));
+            Do("click moveOnButton");
+            Assert.Equal(FlowState.Map, Saved().flowState);
+        }
+
+        [Fact]
         public void TheSpecialLocationsEventGivesACardAnAccord()
         {
             StartAt("old_marae", Five);

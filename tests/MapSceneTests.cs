@@ -79,6 +79,8 @@ namespace Mivitec.Tests
             Do("click old_marae");
             Assert.Contains("| An old meeting house by the sea.", Program.Screen());
             Assert.Equal(7, Timeline.Instance.target);
+            // Out of the railroad cycles the plain road stays.
+            Assert.True(SceneController<MapController>.Instance.railroad == null);
 
             Do("click continueButton");
             Assert.Equal("Game", SceneManager.GetActiveScene().name);
@@ -86,6 +88,25 @@ namespace Mivitec.Tests
             Assert.Equal((7, "old_marae", FlowState.ChooseEvent), (save.Time, save.CurrentLocation, save.flowState));
             // A first visit within the days left is revealed on the next map.
             Assert.Equal(new[] { "old_marae" }, save.revealNodes);
+        }
+
+        [Fact]
+        public void InARailroadCycleTheMapKeepsTheRailroadAndTheRideCostsItsFareWithoutARoadsideEvent()
+        {
+            var save = OnMapAtPachenco(11);
+            save.Cycle = 3;
+            foreach (var (list, id) in new[] { ("locations", "anka"), ("locations", "bukam_boro"), ("roads", "anka_pachenco"), ("roads", "anka_bukam_boro") })
+                save.story.AddListItem(list, id);
+            Boot(save);
+            var map = SceneController<MapController>.Instance;
+            Assert.True(map.notRailroad == null);
+            Assert.Contains(map.railroad, map.allRoads);
+            Do("click bukam_boro");
+            Assert.Equal(11 + 6 + 2, Timeline.Instance.target);
+            Do("click continueButton");
+            Assert.Contains("Rolling for anka_pachenco", log.ToString());
+            Assert.DoesNotContain("Rolling for anka_bukam_boro", log.ToString());
+            Assert.Equal((19, "bukam_boro"), (Reloaded().Time, SaveManager.Instance.CurrentLocation));
         }
 
         [Fact]
@@ -177,6 +198,7 @@ namespace Mivitec.Tests
             save.story.RemoveListItem("roads", "home_old_marae");
             save.revealRoads.Clear();
             save.story.AddListItem("hidden_npcs", "nadine");
+            save.story.AddListItem("locations", "hara");
             save.SeeNPC("dog");
             Boot(save);
 
@@ -191,6 +213,8 @@ namespace Mivitec.Tests
 
             Do("hover old_maraeNoContent");
             Assert.Contains("| Folks in nearby towns may be able to tell you how to get here.", Program.Screen());
+            // An end location has no way to it to be told of.
+            Assert.DoesNotContain("haraNoContent", Program.Hoverables().Keys);
         }
     }
 }

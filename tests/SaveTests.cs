@@ -164,28 +164,16 @@ namespace Mivitec.Tests
             Assert.Equal(Region.Home | Region.Delta, MasterRoadData.Instance.Get("home_old_marae").Region);
         }
 
-        static LocationData Location(string id)
-        {
-            var data = ScriptableObject.CreateInstance<LocationData>();
-            data.id = id;
-            return data;
-        }
-
         /// <summary>
-        /// One cheapest path per reachable unlocked location, the start first; ties go to fewer
-        /// stops; the anka to bukam_boro road costs cost2 by rail, stored in that order only.
+        /// One cheapest path per reachable unlocked location over the shipped map, the start first; ties go
+        /// to fewer stops; the anka to bukam_boro road costs cost2 by rail, stored in that order only.
         /// </summary>
         [Fact]
         public void CheapestPathsAndRailroadCosts()
         {
-            var l = new[] { "anka", "bukam_boro", "hara", "kell", "locked" }.ToDictionary(id => id, Location);
-            RoadData Road(string a, string b, int cost, int cost2 = 1) => new RoadData { location0 = l[a], location1 = l[b], cost = cost, cost2 = cost2 };
-            var roads = new List<RoadData>
-            {
-                Road("anka", "bukam_boro", 6, 2), Road("anka", "hara", 2), Road("hara", "bukam_boro", 3),
-                Road("kell", "anka", 5), Road("hara", "kell", 3), Road("kell", "locked", 1),
-            };
-            var unlocked = new List<string> { "anka", "bukam_boro", "hara", "kell" };
+            TestSetup.InitData();
+            var roads = MasterRoadData.Instance.data.ToList();
+            var unlocked = MasterLocationData.Instance.data.Select(l => l.id).ToList();
 
             string Paths(string start, bool railroad)
             {
@@ -194,12 +182,21 @@ namespace Mivitec.Tests
                 return string.Join(" ", paths.Select(p => $"{string.Join(">", p.locationIds)}:{p.cost}"));
             }
 
-            Assert.Equal("anka:0 hara:2 kell:5 hara>bukam_boro:5", Paths("anka", false));
-            Assert.Equal("anka:0 bukam_boro:2 hara:2 kell:5", Paths("anka", true));
-            Assert.Equal("bukam_boro:0 anka:2 hara:3 hara>kell:6", Paths("bukam_boro", true));
+            Assert.Equal("home:0 pachenco:3 pachenco>old_marae:5 pachenco>anka:9 pachenco>anka>bukam_boro:17", Paths("home", false));
+            Assert.Equal("bukam_boro:0 anka:2 anka>pachenco:8 anka>pachenco>old_marae:10 anka>pachenco>home:11", Paths("bukam_boro", true));
 
-            roads[0] = Road("bukam_boro", "anka", 6, 2);
-            Assert.Equal("anka:0 hara:2 kell:5 hara>bukam_boro:5", Paths("anka", true));
+            // As dear as the way through Pachenco, the straight road wins by its fewer stops.
+            var i = roads.FindIndex(r => r.Id == "home_old_marae");
+            roads[i] = new RoadData { location0 = roads[i].location0, location1 = roads[i].location1, cost = 5 };
+            Assert.StartsWith("home:0 pachenco:3 old_marae:5 ", Paths("home", false));
+            // A place not yet unlocked is not passed through.
+            unlocked.Remove("pachenco");
+            Assert.Equal("home:0 old_marae:5", Paths("home", true));
+
+            unlocked.Add("pachenco");
+            var rail = roads.FindIndex(r => r.IsRailroadRoad);
+            roads[rail] = new RoadData { location0 = roads[rail].location1, location1 = roads[rail].location0, cost = roads[rail].cost, cost2 = roads[rail].cost2 };
+            Assert.EndsWith(" pachenco>anka>bukam_boro:17", Paths("home", true));
         }
     }
 }
