@@ -27,7 +27,6 @@ var G = {
   lset: function (l, o, i, v) { l.set(G.key(o, i), v); },
   ldel: function (l, o, i) { l.delete(G.key(o, i)); },
   addItem: function (s, l, n) { var b = new Set(l.keys()), r = null; l.AddItem(n, s); l.forEach(function (v, k) { if (!b.has(k)) { var i = JSON.parse(k); r = [i.originName, i.itemName, v]; } }); return r; },
-  fromString: function (s, n) { return G.out(inkjs.InkList.FromString(n, s)); },
   isF: function (s, n) { var v = s.variablesState.GetVariableWithName(n); return !!v && v.valueType === 1; },
   get: function (s, n) { return G.out(s.variablesState.$(n), G.isF(s, n)); },
   set: function (s, n, v, f) {
@@ -37,7 +36,6 @@ var G = {
   observe: function (s, n, cb) { var f = function (k, v) { cb(k, G.out(v, G.isF(s, k))); }; s.ObserveVariable(n, f); return f; },
   bind: function (s, n, cb, la) { s.BindExternalFunctionGeneral(n, function (a) { return cb(a.map(function (x) { return G.out(x); })); }, la); },
   eval: function (s, n, a) { var r = s.EvaluateFunction(n, a, true); return [G.out(r.returned), r.output]; },
-  choices: function (s) { return s.currentChoices.map(function (c) { return [c.text, c.index]; }); },
   // counts all visits, as the Unity ink import compiles
   compile: function (src) {
     var c = new inkjs.Compiler(src, new inkjs.CompilerOptions(null, [], true)), st = null;

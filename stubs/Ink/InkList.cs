@@ -18,13 +18,6 @@ namespace Ink.Runtime
             this.itemName = itemName;
         }
 
-        public InkListItem(string fullName)
-        {
-            var parts = fullName.Split('.');
-            originName = parts[0];
-            itemName = parts.Length > 1 ? parts[1] : null;
-        }
-
         public string fullName => (originName ?? "?") + "." + itemName;
         public override string ToString() => fullName;
         public bool Equals(InkListItem other) => originName == other.originName && itemName == other.itemName;
@@ -58,9 +51,6 @@ namespace Ink.Runtime
             return list;
         }
 
-        public static InkList FromString(string myListItem, Story originStory) =>
-            (InkList)originStory.FromJs(originStory.js.Call("fromString", originStory.s, myListItem));
-
         public List<string> originNames => initialOriginNames.Concat(Keys.Select(k => k.originName)).Where(n => n != null).Distinct().ToList();
 
         public void AddItem(string itemName)
@@ -71,9 +61,6 @@ namespace Ink.Runtime
         }
 
         public bool ContainsItemNamed(string itemName) => Keys.Any(k => k.itemName == itemName);
-
-        public KeyValuePair<InkListItem, int> maxItem => this.Aggregate(default(KeyValuePair<InkListItem, int>), (m, kv) => m.Key.itemName == null || kv.Value > m.Value ? kv : m);
-        public KeyValuePair<InkListItem, int> minItem => this.Aggregate(default(KeyValuePair<InkListItem, int>), (m, kv) => m.Key.itemName == null || kv.Value < m.Value ? kv : m);
 
         public InkList Without(InkList listToRemove)
         {

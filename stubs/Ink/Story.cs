@@ -1,4 +1,4 @@
-// Stands in for the ink runtime's Story, StoryState, VariablesState and Choice, handing on to an inkjs story.
+// Stands in for the ink runtime's Story, StoryState and VariablesState, handing on to an inkjs story.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -29,28 +29,12 @@ namespace Ink.Runtime
         public VariablesState variablesState { get; }
 
         public bool canContinue => Get("canContinue").AsBoolean();
-        public string currentText => Str(Get("currentText"));
         public List<string> currentTags => Strings(Get("currentTags")) ?? new List<string>();
 
-        public List<Choice> currentChoices
-        {
-            get
-            {
-                var list = new List<Choice>();
-                foreach (var c in js.Call("choices", s).AsArray())
-                    list.Add(new Choice { text = Str(c.Get(0)), index = (int)c.Get(1).AsNumber() });
-                return list;
-            }
-        }
-
         public string Continue() => Str(Call("Continue"));
-        public string ContinueMaximally() => Str(Call("ContinueMaximally"));
-        public void ChooseChoiceIndex(int choiceIdx) => Call("ChooseChoiceIndex", choiceIdx);
 
         public void ChoosePathString(string path, bool resetCallstack = true, params object[] arguments) =>
             Call("ChoosePathString", path, resetCallstack, Args(arguments));
-
-        public bool HasFunction(string functionName) => Call("HasFunction", functionName).AsBoolean();
 
         public object EvaluateFunction(string functionName, params object[] arguments) => EvaluateFunction(functionName, out _, arguments);
 
@@ -75,12 +59,6 @@ namespace Ink.Runtime
             BindExternalFunctionGeneral(funcName, a => func(Coerce<T>(a[0])), lookaheadSafe);
         public void BindExternalFunction<T1, T2>(string funcName, Func<T1, T2, object> func, bool lookaheadSafe = false) =>
             BindExternalFunctionGeneral(funcName, a => func(Coerce<T1>(a[0]), Coerce<T2>(a[1])), lookaheadSafe);
-        public void BindExternalFunction(string funcName, Action act, bool lookaheadSafe = false) =>
-            BindExternalFunctionGeneral(funcName, a => { act(); return null; }, lookaheadSafe);
-        public void BindExternalFunction<T>(string funcName, Action<T> act, bool lookaheadSafe = false) =>
-            BindExternalFunctionGeneral(funcName, a => { act(Coerce<T>(a[0])); return null; }, lookaheadSafe);
-        public void BindExternalFunction<T1, T2>(string funcName, Action<T1, T2> act, bool lookaheadSafe = false) =>
-            BindExternalFunctionGeneral(funcName, a => { act(Coerce<T1>(a[0]), Coerce<T2>(a[1])); return null; }, lookaheadSafe);
 
         public void ObserveVariable(string variableName, VariableObserver observer)
         {
@@ -105,7 +83,6 @@ namespace Ink.Runtime
         }
 
         public void ResetState() => Call("ResetState");
-        public List<string> TagsForContentAtPath(string path) => Strings(Call("TagsForContentAtPath", path));
         public string ToJson() => Str(Call("ToJson"));
 
         internal JsValue Get(string property) => s.Get(property);
@@ -183,12 +160,6 @@ namespace Ink.Runtime
             if (items.IsArray()) return InkList.FromJs(this, v.Get("js"), items, v.Get("origins"));
             return v.ToString();
         }
-    }
-
-    public class Choice
-    {
-        public string text { get; set; }
-        public int index { get; set; }
     }
 
     public class StoryState

@@ -81,7 +81,6 @@ namespace TMPro
         /// <summary>Rebuilt when the text, colour or size changed since the last build.</summary>
         public TMP_TextInfo textInfo { get { if (dirty || m_textInfo == null) ForceMeshUpdate(); return m_textInfo; } }
         public float renderedWidth { get { var _ = textInfo; return m_preferred.x; } }
-        public float renderedHeight { get { var _ = textInfo; return m_preferred.y; } }
         float LineHeight => m_fontSize * 0.1f;
         float CharWidth => LineHeight * 0.5f + m_characterSpacing * 0.01f;
 

@@ -13,7 +13,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
     {
         internal AsyncOperationHandle(TObject result) { Result = result; }
         public TObject Result { get; }
-        public bool IsDone => true;
         public AsyncOperationStatus Status => AsyncOperationStatus.Succeeded;
         public Task<TObject> Task => System.Threading.Tasks.Task.FromResult(Result);
     }

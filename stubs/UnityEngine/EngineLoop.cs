@@ -50,19 +50,6 @@ namespace UnityEngine
             Context.Drain();
         }
 
-        /// <summary>Runs frames until the condition holds or the frame budget is spent; true if it held.</summary>
-        public static bool RunUntil(Func<bool> condition, int maxFrames = 100000)
-        {
-            for (int i = 0; i < maxFrames; i++) {
-                Context.Drain();
-                if (condition()) {
-                    return true;
-                }
-                RunFrame();
-            }
-            return condition();
-        }
-
         public sealed class MainThreadContext : SynchronizationContext
         {
             internal Thread thread;

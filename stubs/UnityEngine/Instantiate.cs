@@ -15,10 +15,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
             (T)Clone(original, parent, worldPositionStays);
 
-        /// <summary>Gives every null serialized reference of c (declared in game code) a blank object of its
-        /// type; see Placeholders.</summary>
-        public static void FillPlaceholders(Component c) => Placeholders.Fill(c);
-
         static Object Clone(Object original, Transform parent, bool worldPositionStays)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");

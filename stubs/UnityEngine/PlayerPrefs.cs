@@ -23,7 +23,6 @@ namespace UnityEngine
             }
         }
 
-        public static bool isPlaying => true;
         public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
 
         /// <summary>Raised by Quit; the host ends the program.</summary>
@@ -53,12 +52,8 @@ namespace UnityEngine
 
         public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue);
         public static float GetFloat(string key, float defaultValue = 0) => Get(key, defaultValue);
-        public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue);
         public static void SetInt(string key, int value) => Set(key, value);
         public static void SetFloat(string key, float value) => Set(key, value);
-        public static void SetString(string key, string value) => Set(key, value);
-        public static bool HasKey(string key) => Prefs.ContainsKey(key);
-        public static void DeleteKey(string key) { Prefs.Remove(key); Save(); }
         public static void DeleteAll() { Prefs.Clear(); Save(); }
         public static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(Prefs));
 

@@ -79,7 +79,6 @@ namespace UnityEngine
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
         public Color color { get => m_Color; set => m_Color = value; }
         public bool flipX { get => m_FlipX; set => m_FlipX = value; }
-        public SpriteDrawMode drawMode { get => m_DrawMode; set => m_DrawMode = value; }
         public SpriteMaskInteraction maskInteraction { get => m_MaskInteraction; set => m_MaskInteraction = value; }
 
         /// <summary>The drawn size: set explicitly (sliced/tiled drawing) or the sprite's size.</summary>
@@ -215,7 +214,6 @@ namespace UnityEngine
             props.Clear();
             if (o != null) foreach (var p in o.props) props[p.Key] = p.Value;
         }
-        public bool isEmpty => props.Count == 0;
         public void Clear() => props.Clear();
         public void SetColor(string name, Color value) => props[Shader.PropertyToID(name)] = value;
         public Color GetColor(string name) => props.TryGetValue(Shader.PropertyToID(name), out var v) ? (Color)v : default;

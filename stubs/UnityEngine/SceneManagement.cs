@@ -11,7 +11,6 @@ namespace UnityEngine
         Action<AsyncOperation> onCompleted;
         public bool isDone { get; private set; }
         public float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
         public int priority { get; set; }
 
         /// <summary>Raised when done; a handler added afterwards runs at once.</summary>

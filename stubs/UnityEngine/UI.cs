@@ -21,10 +21,7 @@ namespace UnityEngine.UI
         protected virtual void OnPopulateMesh(VertexHelper vh) => vh.Clear();
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-        public bool maskable = true;
-    }
+    public abstract class MaskableGraphic : Graphic { }
 
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
     {

@@ -65,8 +65,6 @@ public static class AkSoundEngine
         return AKRESULT.AK_Success;
     }
 
-    public static AKRESULT SetRTPCValue(string rtpcName, float value) => SetRTPCValue(GetIDFromString(rtpcName), value);
-
     /// <summary>The value last set for the RTPC, 0 if none.</summary>
     public static float GetRTPCValue(uint rtpcId)
     {
