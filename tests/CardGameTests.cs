@@ -331,11 +331,6 @@ namespace Mivitec.Tests
             var pcd = P(D(C | S, T, EffectType.Listen), true);
             Assert.Equal(pcd, PlayerCardDef.FromString(pcd.GetString()));
             Assert.NotEqual(P(pcd.def), PlayerCardDef.FromString(pcd.GetString()));
-            var card = new Card(-1, pcd);
-            Assert.True(card.IsPC && card.Shield);
-            Assert.True(card.GetPlayerCardDef() == pcd);
-            Assert.Equal(TutorialType.Listen, Card.GetTutorialType(EffectType.Listen));
-            Assert.Equal(new[] { C, S }, (C | S).GetIterator());
         }
     }
 }

@@ -122,6 +122,10 @@ namespace Mivitec.Tests
             Assert.Null(Program.Command("click Quit"));
             Assert.False(Program.RunUntilIdle());
             Assert.True(Bootstrap.quitting);
+            // A save made while quitting writes nothing: the last save stands.
+            SaveManager.Instance.flowState = FlowState.Tutorial1;
+            SaveManager.Instance.Save();
+            Assert.Equal(FlowState.Tutorial0, Saved().flowState);
         }
 
         [Fact]

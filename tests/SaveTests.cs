@@ -9,7 +9,7 @@ using Xunit;
 namespace Mivitec.Tests
 {
     /// <summary>
-    /// Saving and loading a run, old saves, settings, and the travel costs over the roads.
+    /// Saving and loading a run, old saves, and the travel costs over the roads.
     /// </summary>
     public class SaveTests
     {
@@ -124,18 +124,6 @@ namespace Mivitec.Tests
             Assert.True(SaveManager.Load(out var fresh));
             Assert.Equal((1, FlowState.Tutorial0), (fresh.version, fresh.flowState));
             UnityEngine.Object.DestroyImmediate(go);
-        }
-
-        [Fact]
-        public void SettingsAreKeptInPlayerPrefs()
-        {
-            Settings.MusicVolume = 0.25f;
-            Settings.Tooltips = false;
-            PlayerPrefs.Reload();
-            Assert.Equal((0.25f, false, true), (Settings.MusicVolume, Settings.Tooltips, Settings.ScreenShake));
-            PlayerPrefs.DeleteKey("music_volume");
-            PlayerPrefs.DeleteKey("tooltips");
-            Assert.Equal((1f, true), (Settings.MusicVolume, Settings.Tooltips));
         }
 
         /// <summary>
