@@ -117,10 +117,10 @@ namespace Mivitec.Host
         public static Dictionary<string, Button> Clickables()
         {
             var menuButton = MenuButton.Instance != null && MenuButton.Instance.IsMenuShowing ? MenuButton.Instance : null;
-            var popupButtons = Live<MonoBehaviour>().LastOrDefault(b => b.GetType().Name.EndsWith("Popup") && b.isActiveAndEnabled)?.GetComponentsInChildren<Button>()
+            var frontButtons = Live<MonoBehaviour>().LastOrDefault(b => b.GetType().Name.EndsWith("Popup") && b.isActiveAndEnabled)?.GetComponentsInChildren<Button>()
                 ?? menuButton?.menu.GetComponentsInChildren<Button>().Append(menuButton.button).ToArray();
             return Named(Live<Button>().Where(b => b.IsInteractable() && b.enabled && b.transform.parent?.GetComponent<SpriteSlider>() == null
-                && (popupButtons == null || popupButtons.Contains(b))
+                && (frontButtons == null || frontButtons.Contains(b))
                 && b.onClick.GetListenerCount() > (b is ButtonPlus ? 1 : 0) && !(b is ButtonPlus p && p.alphaGroup != null && p.alphaGroup.Alpha == 0)));
         }
         public static Dictionary<string, TooltipTrigger> Hoverables() => Named(Live<TooltipTrigger>().Where(t => t.active && !string.IsNullOrEmpty(t.text)));

@@ -24,26 +24,12 @@ namespace Mivitec.Tests
         /// A run in cycle 1 at the location, choosing whom to talk to, with the deck given (cards named as
         /// the host names them), set up further, saved, then booted and continued from the title.
         /// </summary>
-        static void StartAt(string location, string[] deck, Action<SaveManager> setUp = null)
-        {
-            Boot();
-            var save = SaveManager.Instance;
-            var flow = new FlowRunner(save);
-            flow.BeginCycle();
-            flow.EndCycle();
-            flow.BeginCycle();
-            save.StartRun();
-            // The shuffles and the rival's choices draw from this seed.
-            save.ss = 1;
+        static void StartAt(string location, string[] deck, Action<SaveManager> setUp = null) => ContinueRun((save, flow) => {
             save.playerDeck = deck.Select(Def).ToList();
             save.CurrentLocation = location;
             save.flowState = FlowState.ChooseEvent;
             setUp?.Invoke(save);
-            save.Save();
-            Program.Reset();
-            Boot();
-            Do("click Continue");
-        }
+        });
 
         /// <summary>Five cards that always hold a match for circle, triangle and square.</summary>
         static readonly string[] Five = { "circle>square", "square>circle", "circle>circle", "circle>triangle", "triangle>circle" };

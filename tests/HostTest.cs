@@ -36,6 +36,27 @@ namespace Mivitec.Tests
             Assert.True(Program.RunUntilIdle());
         }
 
+        /// <summary>
+        /// A run in cycle 1 with a fixed seed (the shuffles and the rival's choices draw from it), set up further
+        /// and saved, then booted and continued from the title.
+        /// </summary>
+        protected static void ContinueRun(Action<SaveManager, FlowRunner> setUp)
+        {
+            Boot();
+            var save = SaveManager.Instance;
+            var flow = new FlowRunner(save);
+            flow.BeginCycle();
+            flow.EndCycle();
+            flow.BeginCycle();
+            save.StartRun();
+            save.ss = 1;
+            setUp(save, flow);
+            save.Save();
+            Program.Reset();
+            Boot();
+            Do("click Continue");
+        }
+
         protected static void Do(string command)
         {
             Assert.Null(Program.Command(command));

@@ -24,24 +24,17 @@ namespace Mivitec.Tests
         /// A run in cycle 1 with the starting deck and a fixed seed, set up further and saved, then booted
         /// and continued from the title.
         /// </summary>
-        static void StartFrom(Action<SaveManager, FlowRunner> setUp)
-        {
-            Boot();
-            var save = SaveManager.Instance;
-            var flow = new FlowRunner(save);
-            flow.BeginCycle();
-            flow.EndCycle();
-            flow.BeginCycle();
+        static void StartFrom(Action<SaveManager, FlowRunner> setUp) => ContinueRun((save, flow) => {
             save.InitDeck(PlayerData.Instance.cards);
-            save.StartRun();
-            // The same deals every time.
-            save.ss = 1;
             setUp(save, flow);
-            save.Save();
-            Program.Reset();
-            Boot();
-            Do("click Continue");
-        }
+        });
+
+        /// <summary>The second cycle's start at the store, with the ribbon to unpack.</summary>
+        static void StartAtTheStoreWithTheRibbon() => StartFrom((save, flow) => {
+            NextCycle(flow);
+            save.story.AddListItem("items", "ribbon");
+            save.flowState = FlowState.BeginCycleStore;
+        });
 
         /// <summary>The next cycle, as the cycle-end illustration leaves it.</summary>
         static void NextCycle(FlowRunner flow)
@@ -190,11 +183,7 @@ namespace Mivitec.Tests
         [Fact]
         public void WhatABuyerToldIsKeptOnlyIfTheSaleIsRead()
         {
-            StartFrom((save, flow) => {
-                NextCycle(flow);
-                save.story.AddListItem("items", "ribbon");
-                save.flowState = FlowState.BeginCycleStore;
-            });
+            StartAtTheStoreWithTheRibbon();
             Do("click continueButton");
             Assert.Equal(FlowState.ChooseEvent, Saved().flowState);
             Assert.False(SaveManager.Instance.Locations.ContainsItemNamed("old_marae"));
@@ -204,11 +193,7 @@ namespace Mivitec.Tests
         [Fact]
         public void QuittingToTheTitleReloadsTheLastSave()
         {
-            StartFrom((save, flow) => {
-                NextCycle(flow);
-                save.story.AddListItem("items", "ribbon");
-                save.flowState = FlowState.BeginCycleStore;
-            });
+            StartAtTheStoreWithTheRibbon();
             Do("click item1");
             Do("click next");
             Do("click next");
