@@ -59,6 +59,7 @@ EXTERNAL seen_mad(npc)
 
 === function end_cycle ===
 ~ cycle++
+~ dates = ()
 ~ left_home = 0
 
 === function did_advance_time(previous) ===

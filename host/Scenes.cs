@@ -193,8 +193,11 @@ namespace Mivitec.Host
         static Timeline MakeTimeline(Component parent)
         {
             var t = Add<Timeline>(parent, "timeline", false, true);
+            t.lastDayTooltip = "The trip ends on this day: you head home.";
+            t.mainQuestTooltip = "Your main date is due on this day.";
             for (int d = 1; d <= 56; d++) {
                 var number = Add<DayNumber>(t.daysParent, "day" + (d <= 50 ? d : d - 50));
+                number.fatigueTooltip = "A fatigue card is added to your deck on this day.";
                 number.transform.localPosition = new Vector3(t.elementWidth * (d - 1), 0, 0);
                 (d <= 50 ? t.dayNumbers : t.extraNumbers).Add(number);
             }

@@ -43,12 +43,12 @@ namespace Mivitec
 
         /// <summary>
         /// Outlines the number with its own material copy; on a fatigue day the fatigue tooltip is
-        /// kept below the main quest one.
+        /// kept below the main quest one. A day marked again keeps the plain tooltip of its first mark.
         /// </summary>
         public void SetMainQuestDay(Material outlineMaterial, string tooltipText, bool isFatigueDay)
         {
             text.fontSharedMaterial = outlineMaterial;
-            plainTooltip = tooltip.text;
+            plainTooltip ??= tooltip.text;
             tooltip.text = isFatigueDay ? tooltipText + "\n" + fatigueTooltip : tooltipText;
         }
 
@@ -56,6 +56,7 @@ namespace Mivitec
         {
             text.fontSharedMaterial = defaultFontMaterial;
             tooltip.text = plainTooltip;
+            plainTooltip = null;
         }
     }
 }

@@ -152,6 +152,8 @@ namespace Mivitec.Tests
             // The pointer leaves it for the next command.
             Do("click introButton");
             Assert.DoesNotContain("| Menu", Program.Screen());
+            Do("hover day10");
+            Assert.Contains("| A fatigue card is added to your deck on this day.", Program.Screen());
 
             Settings.Tooltips = false;
             Do("hover menuButton");
