@@ -18,6 +18,7 @@ namespace Mivitec
         [TextArea] public string fatigueTooltip;
         public bool isFatigueDay;
         string plainTooltip;
+        bool isMainQuestDay;
 
         /// <summary>
         /// The colour the number returns to after a preview; fatigue days keep theirs.
@@ -48,7 +49,8 @@ namespace Mivitec
         public void SetMainQuestDay(Material outlineMaterial, string tooltipText, bool isFatigueDay)
         {
             text.fontSharedMaterial = outlineMaterial;
-            plainTooltip ??= tooltip.text;
+            if (!isMainQuestDay) plainTooltip = tooltip.text;
+            isMainQuestDay = true;
             tooltip.text = isFatigueDay ? tooltipText + "\n" + fatigueTooltip : tooltipText;
         }
 
@@ -56,7 +58,7 @@ namespace Mivitec
         {
             text.fontSharedMaterial = defaultFontMaterial;
             tooltip.text = plainTooltip;
-            plainTooltip = null;
+            isMainQuestDay = false;
         }
     }
 }
