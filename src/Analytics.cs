@@ -233,18 +233,20 @@ namespace Mivitec
         /// </summary>
         public static void FlushEvents()
         {
+            int sent = 0;
             foreach (CustomEvent customEvent in queue)
             {
                 string name = customEvent.name;
                 p["p"] = customEvent.data;
                 AnalyticsResult result = AnalyticsEvent.Custom(name, p);
-                // On the first failure it stops and keeps the whole queue, so events already sent
-                // are sent again on the next flush.
+                // On the first failure it stops and keeps the events not yet sent for the next flush.
                 if (result != AnalyticsResult.Ok)
                 {
                     Debug.LogError($"Error sending {name}: {result}");
+                    queue.RemoveRange(0, sent);
                     return;
                 }
+                sent++;
             }
 
             ClearEvents();

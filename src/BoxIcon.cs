@@ -87,7 +87,7 @@ namespace Mivitec
         public Tweener DOBrighten(float duration)
         {
             // A pulsing icon already owns its copied material, so the tween continues from it;
-            // otherwise a fresh copy starts from transparent.
+            // otherwise the icon's copy, made here if it has none yet, starts from transparent.
             var currentMaterial = spriteRenderer.sharedMaterial;
             if (IsPulsing)
             {
@@ -99,7 +99,9 @@ namespace Mivitec
             }
             else
             {
-                currentMaterial = Instantiate(pulseMaterial);
+                if (mat == null)
+                    mat = Instantiate(pulseMaterial);
+                currentMaterial = mat;
                 spriteRenderer.sharedMaterial = currentMaterial;
                 currentMaterial.SetColor("_LerpColor", ColorHelpers.white0);
             }

@@ -57,9 +57,16 @@ namespace Mivitec
         [NonSerialized]
         public string tooltipText;
         private bool autoTooltips;
+        private Sprite normalSprite;
 
         #endregion
         #region Core
+
+        private void Awake()
+        {
+            // The frame the prefab shows for every card that is not fatigue.
+            normalSprite = mainRenderer.sprite;
+        }
 
         /// <summary>
         /// Sets Card before SetAll, because UpdateTooltip inside SetAll reads Card's shield and
@@ -114,14 +121,14 @@ namespace Mivitec
             
             effect.sprite = effectData.sprite;
             effect.color = effectData.color;
+            mainRenderer.sprite = normalSprite;
 
             if (card.effect != EffectType.None)
             {
                 effectOutline.color = effect.color;
                 effectOutline.gameObject.SetActive(true);
 
-                // The fatigue frame is set here but never restored for other effects, so a view
-                // first set to a fatigue card keeps that sprite.
+                // The fatigue frame replaces the normal one set above.
                 if (card.effect == EffectType.Fatigue)
                 {
                     mainRenderer.sprite = data.fatigueSprite;

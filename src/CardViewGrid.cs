@@ -175,8 +175,10 @@ namespace Mivitec
 
             if (views.Count == 0) return;
 
-            var rows = DynamicRowCount;
             var cols = ColCount;
+            // The rows the cards fill, which may be fewer than DynamicRowCount (5 cards in 4 rows
+            // fill 3 rows of 2).
+            var rows = Mathf.CeilToInt((float) views.Count / cols);
             var cellSize = (Vector3) ActualSpacing;
 
             var gridSize = new Vector3(cols, rows, 0);

@@ -60,7 +60,8 @@ namespace Mivitec {
 
         /// <summary>
         /// Runs as async void, so exceptions other than cancellation are not caught here. Start and
-        /// end handlers fire once for each run of the pump, not once per command.
+        /// end handlers fire once for each run of the pump, not once per command. A cancelled
+        /// command ends the run; the commands after it wait for the next Enqueue.
         /// </summary>
         private async void PumpQueue() {
             onStartExecute?.Invoke();
@@ -74,7 +75,7 @@ namespace Mivitec {
                 }
                 catch (OperationCanceledException e) {
                     UnityEngine.Debug.LogError($"TODO: Handle {e}");
-                    return;
+                    break;
                 }
             }
             

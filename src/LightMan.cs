@@ -51,6 +51,8 @@ namespace Mivitec
             // runs.
             positions[i] = Vector4.zero;
             alphas[i] = 0;
+            Shader.SetGlobalVectorArray(kPositionId, positions);
+            Shader.SetGlobalVector(kAlphaId, alphas);
         }
 
         public static void Reset()

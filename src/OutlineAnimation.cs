@@ -47,6 +47,8 @@ namespace Mivitec
         {
             if (highlighted)
             {
+                // A skip to the outro asked for by an earlier SetHighlighted(false) no longer holds.
+                skipToOutro = false;
                 if (!gameObject.activeSelf)
                 {
                     gameObject.SetActive(true);

@@ -110,10 +110,10 @@ namespace Mivitec
             gameController.advanceTextButton.gameObject.SetActive(true);
             var t = s.transform;
             t.DOKill(true);
-            t.SetParent(null);
-            // Read after unparenting, so it is the card's index among scene roots and is reapplied
+            // Read before unparenting, so it is the card's index in the hand and is reapplied
             // after it rejoins the hand in OnEndDrag.
             dragSiblingIndex = t.GetSiblingIndex();
+            t.SetParent(null);
             dragging = true;
             p0 = t.position;
 

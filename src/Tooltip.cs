@@ -69,7 +69,7 @@ namespace Mivitec {
             }
             if (source == instance.source) {
                 Hide();
-                source = null;
+                instance.source = null;
             }
         }
 
@@ -80,7 +80,7 @@ namespace Mivitec {
 
             instance.updatePosition = false;
             instance.alphaGroup.DOKill();
-            instance.alphaGroup.DOFade(0, instance.fadeInDuration);
+            instance.alphaGroup.DOFade(0, instance.fadeOutDuration);
         }
 
         public static void Enable() {

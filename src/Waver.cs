@@ -42,7 +42,7 @@ namespace Mivitec
             accum += Time.deltaTime;
             if (waving) {
                 // Progress runs from 0 to 1 over the wave. Sin(progress * PI) rises to
-                // nextWaveSize at 0.5 and falls back to 0 at 1.
+                // nextWaveSize above startY at 0.5 and falls back to startY at 1.
                 var progress = accum / nextWaveDuration;
                 // Once past the end, Y is snapped back to startY, so a large final frame cannot
                 // leave the object raised.
@@ -57,7 +57,7 @@ namespace Mivitec
                 }
 
                 float w = Mathf.Sin(progress * Mathf.PI) * nextWaveSize;
-                this.transform.SetLocalY(w);
+                this.transform.SetLocalY(startY + w);
             } else {
                 if (accum >= nextWaveTime) {
                     waving = true;

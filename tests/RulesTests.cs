@@ -32,10 +32,13 @@ namespace Mivitec.Tests
             public string name;
             public List<string> log;
             public UniTaskCompletionSource gate;
+            public bool cancelled;
 
             public override async UniTask Execute(ICommander commander)
             {
                 log.Add(name + " begins");
+                if (cancelled)
+                    throw new System.OperationCanceledException();
                 if (gate != null)
                     await gate.Task;
                 log.Add(name + " ends");
@@ -57,6 +60,11 @@ namespace Mivitec.Tests
 
             man.Enqueue(new Step { name = "c", log = log });
             Assert.Equal(new[] { "start", "c begins", "c ends", "idle" }, log.GetRange(6, 4));
+
+            // A cancelled command ends the run, and the next Enqueue starts the queue again.
+            man.Enqueue(new Step { name = "d", log = log, cancelled = true });
+            man.Enqueue(new Step { name = "e", log = log });
+            Assert.Equal(new[] { "start", "d begins", "idle", "start", "e begins", "e ends", "idle" }, log.GetRange(10, 7));
         }
     }
 }
